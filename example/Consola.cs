@@ -79,12 +79,13 @@ public static class Consola
 	}
 
 	// Lo que hace el onClick de un botón de la escena: el método del componente con su argumento.
+	// Un botón solo alcanza los componentes de su escena, no los gestores que guarda DontDestroyOnLoad.
 	// El argumento es el entero del botón o el nombre de un valor de los enum del componente (AccionUI.cerrar o cerrar).
 	static string Pulsar(string componente, string metodo, string arg)
 	{
 		MonoBehaviour destino = Engine.Objetos.SelectMany(o => o.GetComponents<MonoBehaviour>())
 			.FirstOrDefault(c => c.GetType().Name == componente && c.isActiveAndEnabled);
-		if (destino == null || !Visible(destino.gameObject)) {
+		if (destino == null || !Visible(destino.gameObject) || !Engine.DeLaEscena(destino.gameObject)) {
 			return componente + " is not on screen";
 		}
 		int? argumento = null;

@@ -109,10 +109,15 @@ public static class Escenas
 		Lienzo(menu.canvasPrincipal);
 		Oculto<PantallaAbout>(menu.canvasAbout);
 		PantallaPromocode promocode = Oculto<PantallaPromocode>(menu.canvasPromocode);
+		promocode.loading.SetActive(false);
 		promocode.bloquePromocode.transform.Find("InputField").GetComponent<InputField>().onValueChanged.AddListener(promocode.CambioEnCampoDeTexto);
 		Oculto<PantallaPremium>(menu.canvasPremium);
 		Paginas(Oculto<PantallaHelpYumiverse>(menu.canvasHelp).myScroll, 3);
 		menu.canvasAlerta.SetActive(false);
+		// Los tres menús desplegables y su fondo se encienden solo mientras un menú está abierto.
+		foreach (GameObject oculto in new[] { menu.desplegableIzquierdo, menu.desplegableDerecho, menu.desplegableCentral, menu.fondoNegro }) {
+			oculto.SetActive(false);
+		}
 	}
 
 	static void SelectorNivelesEscena()
@@ -123,7 +128,7 @@ public static class Escenas
 		for (int i = 1; i < 10; i++) {
 			En<LatidoScaleBicho>(selector.bloqueMundo, "mundo" + i + "/bicho");
 		}
-		Oculto<PantallaPremium>(selector.canvasPremium);
+		Oculto<PantallaPremium>(selector.canvasPremium).tipoPantallaPremium = PantallaPremium.TipoPantallaPremium.ingame;
 		selector.canvasLoading.SetActive(false);
 	}
 
@@ -131,7 +136,7 @@ public static class Escenas
 	{
 		Camara();
 		SelectorLiga selector = new GameObject("SelectorLiga").AddComponent<SelectorLiga>();
-		Oculto<PantallaPremium>(selector.canvasPremium);
+		Oculto<PantallaPremium>(selector.canvasPremium).tipoPantallaPremium = PantallaPremium.TipoPantallaPremium.ingame;
 		selector.canvasAlerta.SetActive(false);
 		selector.canvasLoading.SetActive(false);
 	}
@@ -222,7 +227,12 @@ public static class Escenas
 			go.AddComponent<Pared>();
 			return go;
 		});
-		foreach (string nombre in new[] { "ManoTuto", "SelectorHorizontal", "SelectorVertical", "Hoja", "espacio/estrellita", "espacio/nebulosaVerde", "espacio/nebulosaRoja" }) {
+		Engine.RegistrarPrefab("Prefabs/ManoTuto", () => {
+			GameObject go = new GameObject("ManoTuto");
+			go.AddComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/manoTuto");
+			return go;
+		});
+		foreach (string nombre in new[] { "SelectorHorizontal", "SelectorVertical", "Hoja", "espacio/estrellita", "espacio/nebulosaVerde", "espacio/nebulosaRoja" }) {
 			string n = nombre;
 			Engine.RegistrarPrefab("Prefabs/" + n, () => {
 				GameObject go = new GameObject(n);

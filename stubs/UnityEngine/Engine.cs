@@ -28,6 +28,8 @@ namespace UnityEngine
         public static void RegistrarEscena(string nombre, Action construir) { escenas[nombre] = construir; }
         public static void RegistrarPrefab(string ruta, Func<GameObject> construir) { fabricas[ruta] = construir; prefabs.Remove(ruta); }
         public static IEnumerable<GameObject> Objetos { get { return objetos.Where(o => !o.destruido).ToList(); } }
+        /// <summary>Si el objeto es de la escena cargada, no de los que guarda DontDestroyOnLoad.</summary>
+        public static bool DeLaEscena(GameObject go) { return !go.transform.root.gameObject.persistente; }
 
         internal static GameObject Prefab(string ruta)
         {
