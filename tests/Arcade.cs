@@ -14,12 +14,14 @@ public class Arcade
 	}
 
 	[Fact]
-	public void UnaPartidaSinJugadasAcabaConRecordYRanking()
+	public void UnaSumaYElTableroLlenoAcabanConRecordYRanking()
 	{
-		Partida.ALiga4();
+		PuntosArcade.FilaDeAbajo(Casilla.TipoCasilla.dos, Casilla.TipoCasilla.uno, Casilla.TipoCasilla.uno);
 		Assert.Equal(4, GameManager.instance.ligaArcade);
+		Partida.Mover("fila 5 derecha");
+		Assert.Contains("valueScore: 1", Partida.Pantalla());
 
-		// Sin sumas ni fusiones el tablero se llena, sale el gato colgado y el reloj acaba la partida.
+		// Sin más sumas ni fusiones el tablero se llena, sale el gato colgado y el reloj acaba la partida.
 		for (int i = 0; i < 120 && !Partida.Lienzos().Contains("canvasClear"); i++) {
 			Engine.Esperar(1f);
 		}
@@ -30,13 +32,15 @@ public class Arcade
 		Assert.NotNull(GameManager.instance.jsonRanking);
 		Assert.NotEqual("-1", GameManager.instance.MiIdUsuario());
 		Assert.Contains("miPos/lin2/pos_nick: " + GameManager.instance.jsonRanking["nuevaPosicion"].AsInt + ".", pantalla);
+		Assert.Equal(1, GameManager.instance.DameMiRecordArcade(4));
+		Assert.Contains("valueRecord: 1", pantalla);
 	}
 }
 
 public class PuntosArcade
 {
 	// El tablero puesto como lo pondría el editor: sólo la fila de abajo, con las fichas dadas a la derecha.
-	static void FilaDeAbajo(params Casilla.TipoCasilla[] derecha)
+	public static void FilaDeAbajo(params Casilla.TipoCasilla[] derecha)
 	{
 		Partida.ALiga4();
 		Ficha[,] fichas = GeneradorTablero.instance.casillas;
@@ -47,14 +51,6 @@ public class PuntosArcade
 			}
 		}
 		GameScene.instance.CopiarDatosDelTablero();
-	}
-
-	[Fact]
-	public void UnaSumaPuntuaUno()
-	{
-		FilaDeAbajo(Casilla.TipoCasilla.dos, Casilla.TipoCasilla.uno, Casilla.TipoCasilla.uno);
-		Partida.Mover("fila 5 derecha");
-		Assert.Contains("valueScore: 1", Partida.Pantalla());
 	}
 
 	[Fact]

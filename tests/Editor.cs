@@ -11,7 +11,7 @@ public class Editor
 		Partida.Orden("press GameScene AccionUsuario AccionUIDebugEditor");
 		Partida.HastaEscena("LevelEditor");
 		Engine.Esperar(1f);
-		Assert.Contains("textoNivel: ", Partida.Pantalla());
+		Assert.Contains("textoNivel: Level 1-1 ", Partida.Pantalla());
 		Assert.Contains("row 0 y=907: _ _ _ _ _ _", Partida.Pantalla());
 		Partida.Orden("tap 84 907");
 		Engine.Esperar(0.5f);
@@ -19,11 +19,12 @@ public class Editor
 		Partida.Orden("press LevelEditorScene AccionUsuario AccionUIEditorMax");
 		Assert.Contains("textoBotonObjetivo: MAX:3", Partida.Pantalla());
 		Partida.Orden("press LevelEditorScene AccionUsuario AccionUIGravedadOK");
-		Assert.Contains("textoGravedad: ", Partida.Pantalla());
+		Assert.Contains("textoGravedad: G:OK", Partida.Pantalla());
 
 		Partida.Orden("press LevelEditorScene AccionUsuario AccionUIEditorSiguienteNivel");
 		Engine.Esperar(1f);
 		Assert.Equal("LevelEditor", Engine.escenaActual);
+		Assert.Contains("textoNivel: Level 1-2 ", Partida.Pantalla());
 		Partida.Orden("press LevelEditorScene AccionUsuario AccionUIEditorJugar");
 		Partida.HastaEscena("Game");
 		Engine.Esperar(1f);

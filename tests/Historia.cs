@@ -3,9 +3,6 @@ using Xunit;
 
 public class Historia
 {
-	// La solución del nivel 1-1 que se entrega, como la jugaría una persona.
-	public static readonly string[] kSolucion11 = { "col 3 abajo" };
-
 	[Fact]
 	public void ElMapaMuestraLosMundosAbiertosYCerradosYElPasoAlPremium()
 	{
@@ -33,10 +30,7 @@ public class Historia
 		Partida.AlMapa();
 		Partida.Abrir(1, 1);
 		Assert.Contains("valueMovs: 0", Partida.Pantalla());
-		foreach (string movimiento in kSolucion11) {
-			Partida.Mover(movimiento);
-		}
-		Engine.Esperar(10f);
+		Partida.Resolver11();
 		string fin = Partida.Pantalla();
 		Assert.Contains("canvasClear", Partida.Lienzos());
 		Assert.Contains("puntosBase/txtPuntos: 200", fin);

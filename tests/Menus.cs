@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -63,7 +64,7 @@ public class Menus
 			Console.SetOut(antes);
 		}
 		Assert.Contains("mail", salida.ToString());
-		Assert.Contains(CompartirManager.DatosDelJuegoAndroid().Split('\n')[0].Trim(), salida.ToString());
+		Assert.Contains("XP: " + GameManager.instance.MiXP, salida.ToString());
 	}
 
 	[Fact]
@@ -80,6 +81,18 @@ public class Menus
 		Partida.Orden("press PantallaPremium AccionUsuario cerrar");
 		Engine.Esperar(1f);
 		Assert.DoesNotContain("canvasPremium", Partida.Lienzos());
+	}
+
+	[Fact]
+	public void LaPantallaPremiumConcedeElPremiumPagado()
+	{
+		AlMenu();
+		Partida.Orden("press MenuPrincipalScene AccionUsuario Premium");
+		Engine.Esperar(1f);
+		UnityPurchasing.PagarSiguienteCompra();
+		Partida.Orden("press PantallaPremium AccionUsuario comprar");
+		Engine.Esperar(1f);
+		Assert.True(GameManager.instance.JuegoPremium());
 	}
 
 	[Fact]

@@ -4,15 +4,18 @@ using Xunit;
 public class Nube
 {
 	[Fact]
-	public void ElProgresoSeGuardaEnLaNubeYSeRecuperaTrasBorrarLosDatosLocales()
+	public void ElProgresoSeGuardaEnLaNubeYALasDiezPartidasElGatoPideVoto()
 	{
 		Partida.AlMapa();
+		PlayerPrefs.SetInt("totalpartidasjugadas", 9);
 		Partida.Abrir(1, 1);
-		foreach (string movimiento in Historia.kSolucion11) {
-			Partida.Mover(movimiento);
-		}
-		Engine.Esperar(10f);
+		Partida.Resolver11();
 		Assert.Equal(350, GameManager.instance.MiXP);
+		for (int i = 0; i < 30 && !Partida.Lienzos().Contains("canvasGatito"); i++) {
+			Engine.Esperar(1f);
+		}
+		Assert.Contains("canvasGatito", Partida.Lienzos());
+		Assert.Contains(LanguageManager.instance.DameTexto("votanosPorfa"), Partida.Pantalla());
 
 		// El móvil pierde sus datos: al volver al menú, la partida guardada los devuelve.
 		PlayerPrefs.DeleteAll();
@@ -21,21 +24,5 @@ public class Nube
 		Engine.Esperar(1f);
 		Assert.Equal(350, GameManager.instance.MiXP);
 		Assert.Equal(3, PlayerPrefs.GetInt("1-1"));
-	}
-
-	[Fact]
-	public void ElGatoPideVotoAlLlegarADiezPartidas()
-	{
-		Partida.AlMapa();
-		PlayerPrefs.SetInt("totalpartidasjugadas", 9);
-		Partida.Abrir(1, 1);
-		foreach (string movimiento in Historia.kSolucion11) {
-			Partida.Mover(movimiento);
-		}
-		for (int i = 0; i < 30 && !Partida.Lienzos().Contains("canvasGatito"); i++) {
-			Engine.Esperar(1f);
-		}
-		Assert.Contains("canvasGatito", Partida.Lienzos());
-		Assert.Contains(LanguageManager.instance.DameTexto("votanosPorfa"), Partida.Pantalla());
 	}
 }

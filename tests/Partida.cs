@@ -151,6 +151,13 @@ public static class Partida
 		Engine.Esperar(1f);
 	}
 
+	/// <summary>Vacía el tablero del nivel 1-1 con la solución que se entrega, como lo haría una persona.</summary>
+	public static void Resolver11()
+	{
+		Mover("col 3 abajo");
+		Engine.Esperar(10f);
+	}
+
 	public static T Componente<T>() where T : Component
 	{
 		return Engine.Objetos.SelectMany(o => o.GetComponents<T>()).FirstOrDefault();

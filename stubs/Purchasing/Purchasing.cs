@@ -24,12 +24,10 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; internal set; }
         public ProductMetadata metadata { get; internal set; }
-        public bool availableToPurchase { get { return true; } }
     }
     public class ProductCollection
     {
         internal List<Product> lista = new List<Product>();
-        public Product[] all { get { return lista.ToArray(); } }
         public Product WithID(string id) { return lista.FirstOrDefault(p => p.definition.id == id); }
     }
     public class PurchaseEventArgs

@@ -13,7 +13,6 @@ namespace TapjoyUnity.Internal
 {
     public static class ApiBindingAndroid
     {
-        public static bool Instalado { get; private set; }
-        public static void Install() { Instalado = true; }
+        public static void Install() { }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         string nombre = "";
         public virtual string name { get { return nombre; } set { nombre = value; } }
 
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destruido); }
         public override int GetHashCode() { return id; }
@@ -41,7 +40,6 @@ namespace UnityEngine
             Engine.destrucciones.Add(new KeyValuePair<float, Object>(Time.time + t, o));
         }
         public static void DestroyObject(Object o) { Destroy(o); }
-        public static void DestroyImmediate(Object o) { Engine.DestruirYa(o); }
         public static void DontDestroyOnLoad(Object o)
         {
             GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -59,15 +57,6 @@ namespace UnityEngine
         }
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clonar(original, null, null); }
         public static T Instantiate<T>(T original, Vector3 posicion, Quaternion rotacion) where T : Object { return (T)Engine.Clonar(original, posicion, rotacion); }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in Engine.objetos.ToList())
-                if (!go.destruido && go.activeInHierarchy)
-                    foreach (Component c in go.componentes)
-                        if (c is T t) return t;
-            return null;
-        }
     }
 
     public class GameObject : Object
@@ -312,7 +301,6 @@ namespace UnityEngine
         public Transform parent { get { return padre; } set { SetParent(value); } }
         public Transform root { get { return padre == null ? this : padre.root; } }
         public int childCount { get { return hijos.Count; } }
-        public Transform GetChild(int i) { return hijos[i]; }
         public IEnumerator GetEnumerator() { return hijos.ToList().GetEnumerator(); }
 
         public Vector3 lossyScale
@@ -330,7 +318,6 @@ namespace UnityEngine
             set { localPosition = padre == null ? value : padre.InverseTransformPoint(value); }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -345,7 +332,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
         public void Rotate(Vector3 eje, float angulo) { localRotation = localRotation * Quaternion.AngleAxis(angulo, eje); }
-        public void Translate(Vector3 v) { position = position + v; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool mantenerMundo)
@@ -363,7 +349,6 @@ namespace UnityEngine
             }
             if (antes != gameObject.activeInHierarchy) Engine.CambioActivacion(gameObject, !antes);
         }
-        public void SetAsLastSibling() { if (padre != null) { padre.hijos.Remove(this); padre.hijos.Add(this); } }
 
         // Sin escena: un hijo que falta se crea al buscarlo, con el mismo camino.
         public Transform Find(string camino)
@@ -389,11 +374,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Rect rect = new Rect(-50f, -50f, 100f, 100f);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = value; } }
-        public Vector2 sizeDelta
-        {
-            get { return new Vector2(rect.width, rect.height); }
-            set { rect = new Rect(-value.x / 2, -value.y / 2, value.x, value.y); }
-        }
     }
 }

@@ -106,7 +106,6 @@ namespace UnityEngine
         static readonly List<Touch> toques = new List<Touch>();
         static readonly HashSet<KeyCode> teclas = new HashSet<KeyCode>();
         static Vector2 ultima;
-        public static bool simulateMouseWithTouches { get; set; } = true;
 
         /// <summary>El anfitrión pone el toque del próximo fotograma (un dedo).</summary>
         public static void Tocar(Vector2 posicion, TouchPhase fase)
@@ -126,10 +125,8 @@ namespace UnityEngine
         public static Touch GetTouch(int i) { return toques[i]; }
         public static Vector3 mousePosition { get { return ultima; } }
         public static bool GetKey(KeyCode k) { return teclas.Contains(k); }
-        public static bool GetKeyDown(KeyCode k) { return teclas.Contains(k); }
         public static bool GetMouseButtonDown(int b) { return b == 0 && toques.Any(t => t.phase == TouchPhase.Began); }
         public static bool GetMouseButtonUp(int b) { return b == 0 && toques.Any(t => t.phase == TouchPhase.Ended); }
-        public static bool GetMouseButton(int b) { return b == 0 && toques.Any(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled); }
     }
 
     public class TextAsset : Object
@@ -227,7 +224,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public Color backgroundColor = Color.black;
 
         public static Camera main
         {
@@ -319,12 +315,10 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 

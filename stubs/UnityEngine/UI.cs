@@ -24,7 +24,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action> oyentes = new List<Action>();
         public void AddListener(Action a) { oyentes.Add(a); }
-        public void RemoveAllListeners() { oyentes.Clear(); }
         public void Invoke() { foreach (Action a in oyentes.ToArray()) a(); }
     }
 }
@@ -34,7 +33,6 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
     }
 
     public class Text : Graphic
@@ -53,8 +51,6 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite pressedSprite { get; set; }
-        public Sprite highlightedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : Behaviour

@@ -115,12 +115,6 @@ namespace UnityEngine
         static float Deg(double r) { float d = (float)(r * 180.0 / Math.PI) % 360f + 0f; if (d < 0f) d += 360f; return d >= 360f ? 0f : d; }
 
         public static Quaternion Inverse(Quaternion q) { float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w; return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : q; }
-        // Unity: a quaternion too small to normalize becomes identity.
-        public static Quaternion Normalize(Quaternion q)
-        {
-            float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-            return m < 1e-5f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-        }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -163,7 +157,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) => rng = new System.Random(seed);
         // Both ends included; the bounds are swapped when min > max.
         public static float Range(float min, float max) => min + (max - min) * (rng.Next(0x1000001) / (float)0x1000000);
         // max excluded; min when they are equal; the bounds are swapped when min > max.
