@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SimpleJSON;
 
 /// <summary>
-/// Progreso del jugador en la nube: niveles, XP, records arcade, pistas, backs, premium y nombre de usuario
+/// Progreso del jugador en la nube: niveles, XP, records arcade, pistas, backs y nombre de usuario
 /// (las claves de PlayerPrefs que lleva GameManager). Al leer la nube se queda con el progreso más avanzado
 /// de los dos. Es un objeto de la escena Comienzo que se mantiene entre escenas.
 /// </summary>
@@ -12,7 +12,6 @@ public class CloudManager : MonoBehaviour
 	// Las mismas claves que usa GameManager
 	private const string keyMiXP = "miXP";
 	private const string keyPistas = "pistasQueTengo";
-	private const string keyPremium = "premiumjuego";
 	private static readonly string[] keysRecords = { "keyRecord", "keyRecord5", "keyRecord6" };
 
 	public static CloudManager instance = null;
@@ -39,7 +38,7 @@ public class CloudManager : MonoBehaviour
 		cloudAndroid.CargarDatosDeCloud ();
 	}
 
-	// Claves que solo crecen: estado de cada nivel, XP, records y premium
+	// Claves que solo crecen: estado de cada nivel, XP y records
 	private List<string> KeysDeProgreso()
 	{
 		List<string> keys = new List<string> ();
@@ -50,7 +49,6 @@ public class CloudManager : MonoBehaviour
 		}
 		keys.Add (keyMiXP);
 		keys.AddRange (keysRecords);
-		keys.Add (keyPremium);
 		return keys;
 	}
 

@@ -141,6 +141,7 @@ public class GameManager : MonoBehaviour {
 	{
 		AbrirPrimerNivelSiEsNecesario ();
 		CalcularAspectRatio ();
+		StartCoroutine (EscribirEnDiscoImagenesParaShare ());
 		//Parseamos la info del Server
 		ServerManager.SharedInstance.Info ((bool ok, string res) => {
 			if(ok)

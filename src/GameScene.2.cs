@@ -645,6 +645,11 @@ public partial class GameScene : MonoBehaviour
 
 	private void CaidaPiezaNueva()
 	{
+		if (tableroLleno)
+		{
+			return;
+		}
+
 		if (datosTablero == null)
 		{
 			return;
@@ -727,8 +732,7 @@ public partial class GameScene : MonoBehaviour
 				estadoPartidaActual == EstadoPartida.EstadoPartidaFinMovimiento ||
 				estadoPartidaActual == EstadoPartida.EstadoPartidaGravedadFinMovimiento ||
 				estadoPartidaActual == EstadoPartida.EstadoPartidaNoHayPistas ||
-				estadoPartidaActual == EstadoPartida.EstadoPartidaMenuHome ||
-				estadoPartidaActual == EstadoPartida.EstadoPartidaLevelClear)
+				estadoPartidaActual == EstadoPartida.EstadoPartidaMenuHome)
 			{
 				return;
 			}
@@ -763,12 +767,6 @@ public partial class GameScene : MonoBehaviour
 				// --------------------------------------------------
 
 				++piezasQueHanCaido;
-			}
-			else if (estoyEnCuentaAtrasArcade)
-			{
-				// El gato colgado ya salió: con el tablero lleno solo miramos cada segundo si hay hueco.
-				tableroLleno = true;
-				return;
 			}
 			else
 			{

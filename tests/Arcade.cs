@@ -31,6 +31,21 @@ public class Arcade
 		Assert.NotEqual("-1", GameManager.instance.MiIdUsuario());
 		Assert.Contains("miPos/lin2/pos_nick: " + GameManager.instance.jsonRanking["nuevaPosicion"].AsInt + ".", pantalla);
 	}
+
+	[Fact]
+	public void UnaPausaEnElResultadoCuentaUnaSolaPartida()
+	{
+		Partida.ALiga4();
+		for (int i = 0; i < 120 && !Partida.Lienzos().Contains("canvasClear"); i++) {
+			Engine.Esperar(1f);
+		}
+		Partida.Orden("pause");
+		Partida.Orden("resume");
+		Engine.Esperar(1f);
+		Partida.Orden("press GameScene AccionUsuario AccionUIContinue");
+		Engine.Esperar(120f);
+		Assert.Equal(1, PlayerPrefs.GetInt("totalpartidasjugadas"));
+	}
 }
 
 public class PuntosArcade

@@ -26,4 +26,14 @@ public class Arranque
 		Engine.Fotograma();
 		Assert.Equal("MenuPrincipal", Engine.escenaActual);
 	}
+
+	[Fact]
+	public void TrasElArranqueLasImagenesParaCompartirEstanEnLosDatos()
+	{
+		Partida.Nueva();
+		Partida.HastaEscena("LogoAnimado");
+		foreach (string imagen in new[] { "Icon.png", "rango1.png", "rango12.png" }) {
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, imagen)), imagen);
+		}
+	}
 }

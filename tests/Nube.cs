@@ -38,4 +38,16 @@ public class Nube
 		Assert.Contains("canvasGatito", Partida.Lienzos());
 		Assert.Contains(LanguageManager.instance.DameTexto("votanosPorfa"), Partida.Pantalla());
 	}
+
+	[Fact]
+	public void UnaPartidaGuardadaConPremiumNoDaPremium()
+	{
+		Partida.Nueva();
+		Partida.HastaEscena("MenuPrincipal");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame-progreso.bin"), "{\"premiumjuego\":0}");
+		Escenas.Arrancar();
+		Partida.HastaEscena("MenuPrincipal");
+		Engine.Esperar(1f);
+		Assert.False(GameManager.instance.JuegoPremium());
+	}
 }
