@@ -35,6 +35,21 @@ public class Arcade
 		Assert.Equal(1, GameManager.instance.DameMiRecordArcade(4));
 		Assert.Contains("valueRecord: 1", pantalla);
 	}
+
+	[Fact]
+	public void UnaPausaEnElResultadoCuentaUnaSolaPartida()
+	{
+		Partida.ALiga4();
+		for (int i = 0; i < 120 && !Partida.Lienzos().Contains("canvasClear"); i++) {
+			Engine.Esperar(1f);
+		}
+		Partida.Orden("pause");
+		Partida.Orden("resume");
+		Engine.Esperar(1f);
+		Partida.Orden("press GameScene AccionUsuario AccionUIContinue");
+		Engine.Esperar(120f);
+		Assert.Equal(1, PlayerPrefs.GetInt("totalpartidasjugadas"));
+	}
 }
 
 public class PuntosArcade

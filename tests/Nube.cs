@@ -25,4 +25,16 @@ public class Nube
 		Assert.Equal(350, GameManager.instance.MiXP);
 		Assert.Equal(3, PlayerPrefs.GetInt("1-1"));
 	}
+
+	[Fact]
+	public void UnaPartidaGuardadaConPremiumNoDaPremium()
+	{
+		Partida.Nueva();
+		Partida.HastaEscena("MenuPrincipal");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "SavedGame-progreso.bin"), "{\"premiumjuego\":0}");
+		Escenas.Arrancar();
+		Partida.HastaEscena("MenuPrincipal");
+		Engine.Esperar(1f);
+		Assert.False(GameManager.instance.JuegoPremium());
+	}
 }
