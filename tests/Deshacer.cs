@@ -50,4 +50,21 @@ public class Deshacer
 		Assert.Equal(backs - 1, GameManager.instance.backsQueTengo);
 		Assert.Contains("txtNumBacks_9_16: " + (backs - 1), Partida.Pantalla());
 	}
+
+	[Fact]
+	public void UnCallejonSinSalidaDelNivelHaceHablarAlGato()
+	{
+		Partida.AlMapa();
+		for (int n = 1; n <= 9; n++) {
+			PlayerPrefs.SetInt("1-" + n, 3);
+		}
+		for (int n = 1; n <= 6; n++) {
+			PlayerPrefs.SetInt("2-" + n, 3);
+		}
+		PlayerPrefs.SetInt("2-7", 1);
+		Partida.Abrir(2, 7);
+		// Fila de abajo 3 4 4 _ 1 4: el 1 ya no llega al 3, y sin él los 4 no son cuatro.
+		Partida.Mover("fila 5 derecha");
+		Assert.Contains("txtTuto: " + LanguageManager.instance.DameTexto("helpGatoBack"), Partida.Pantalla());
+	}
 }
