@@ -30,19 +30,24 @@ public class Deshacer
 		Assert.Contains("txtTuto: " + LanguageManager.instance.DameTexto("helpGatoAtascado"), Partida.Pantalla());
 	}
 
-	[Fact]
-	public void FueraDelMundoUnoLosDeshacerSeGastan()
+	// El mundo 1 pasado y los niveles del mundo 2 hasta el dado abiertos; abre ese nivel.
+	static void AbrirMundoDos(int nivel)
 	{
 		Partida.AlMapa();
 		for (int n = 1; n <= 9; n++) {
 			PlayerPrefs.SetInt("1-" + n, 3);
 		}
-		PlayerPrefs.SetInt("2-1", 1);
-		Partida.Orden("press SelectorNiveles ClickEnMundo 2");
-		Engine.Esperar(0.5f);
-		Partida.Orden("press SelectorNiveles ClickEnNivel 1");
-		Partida.HastaEscena("Game");
-		Engine.Esperar(1f);
+		for (int n = 1; n < nivel; n++) {
+			PlayerPrefs.SetInt("2-" + n, 3);
+		}
+		PlayerPrefs.SetInt("2-" + nivel, 1);
+		Partida.Abrir(2, nivel);
+	}
+
+	[Fact]
+	public void FueraDelMundoUnoLosDeshacerSeGastan()
+	{
+		AbrirMundoDos(1);
 		int backs = GameManager.instance.backsQueTengo;
 		Partida.Mover("fila 5 derecha");
 		Partida.Orden("press GameScene AccionUsuario AccionUIBack");
@@ -54,15 +59,7 @@ public class Deshacer
 	[Fact]
 	public void UnCallejonSinSalidaDelNivelHaceHablarAlGato()
 	{
-		Partida.AlMapa();
-		for (int n = 1; n <= 9; n++) {
-			PlayerPrefs.SetInt("1-" + n, 3);
-		}
-		for (int n = 1; n <= 6; n++) {
-			PlayerPrefs.SetInt("2-" + n, 3);
-		}
-		PlayerPrefs.SetInt("2-7", 1);
-		Partida.Abrir(2, 7);
+		AbrirMundoDos(7);
 		// Fila de abajo 3 4 4 _ 1 4: el 1 ya no llega al 3, y sin él los 4 no son cuatro.
 		Partida.Mover("fila 5 derecha");
 		Assert.Contains("txtTuto: " + LanguageManager.instance.DameTexto("helpGatoBack"), Partida.Pantalla());
