@@ -1012,12 +1012,12 @@ public class GameManager : MonoBehaviour {
 	#region SCREEN_SIZE_MANAGEMENT
 	public float CalcularFactorEscala(CanvasScaler miCanvasScaler)
 	{
-		float m1 = miCanvasScaler.referenceResolution.x/Screen.height;
-		float m2 = miCanvasScaler.referenceResolution.y/Screen.width;
+		float m1 = miCanvasScaler.referenceResolution.x/Screen.width;
+		float m2 = miCanvasScaler.referenceResolution.y/Screen.height;
 		
 		
 		
-		float result = m1* miCanvasScaler.matchWidthOrHeight + m2*miCanvasScaler.matchWidthOrHeight;
+		float result = m1* (1f - miCanvasScaler.matchWidthOrHeight) + m2*miCanvasScaler.matchWidthOrHeight;
 		return result;
 	}
 	#endregion

@@ -784,11 +784,11 @@ public partial class GameScene : MonoBehaviour
         // Converts the reference-resolution size of each block into screen units, so the
         // off-screen offsets scale with the device.
         var scaleCanvasComponent = canvasHome.GetComponent<CanvasScaler>();
-        // The reference x is divided by Screen.height and the reference y by Screen.width. Both
-        // terms are weighted by matchWidthOrHeight.
-        float horizontalRatio = scaleCanvasComponent.referenceResolution.x / Screen.height;
-        float verticalRatio = scaleCanvasComponent.referenceResolution.y / Screen.width;
-        float masterRatio = horizontalRatio * scaleCanvasComponent.matchWidthOrHeight +
+        // The reference x is divided by Screen.width and the reference y by Screen.height, and the
+        // two are blended by matchWidthOrHeight (0 matches the width, 1 the height).
+        float horizontalRatio = scaleCanvasComponent.referenceResolution.x / Screen.width;
+        float verticalRatio = scaleCanvasComponent.referenceResolution.y / Screen.height;
+        float masterRatio = horizontalRatio * (1f - scaleCanvasComponent.matchWidthOrHeight) +
                                     verticalRatio * scaleCanvasComponent.matchWidthOrHeight;
 
         // The resting positions are captured from the layout before any offsets are applied.

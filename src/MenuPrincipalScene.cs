@@ -359,7 +359,7 @@ public class MenuPrincipalScene : MonoBehaviour
         if (AudioManager.SharedInstance.SonidoPermitido)
         {
             imagenSonido = "botoncitos-SM_BotonSonido";
-            imagenPresionadaSonido = "botoncitos-SM_BotonSonido";
+            imagenPresionadaSonido = "botoncitos-SM_BotonSonido-ON";
         }
         else
         {

@@ -39,6 +39,7 @@ public class PantallaAgrupaciones : MonoBehaviour {
         GenericEffectHelpers.Instance.FadeCanvas(gameObject, 1.0f, 0.0f, 0.5f, (() => {
             gameObject.SetActive(false);
             GameManager.instance.MostrarBannerSiDebo();
+            puedoClickarUnBoton = true;
             if (accionAlCerrar!=null)
                 accionAlCerrar.Invoke();
         }));
@@ -91,9 +92,6 @@ public class PantallaAgrupaciones : MonoBehaviour {
         	case AccionUI.cerrar:
         	case AccionUI.ok:
                 OcultarPantalla();
-                // Unlocked again right away, so a second tap during the fade-out can call
-                // OcultarPantalla a second time.
-                puedoClickarUnBoton = true;
                 break;
         }
     }

@@ -116,6 +116,7 @@ public class PantallaCongratulations : MonoBehaviour {
 			estadoAnimacion = EstadoAnimacion.quieto;
 			gameObject.SetActive(false);
 			GameManager.instance.MostrarBannerSiDebo();
+			puedoClickarUnBoton = true;
             accionAlCerrar.Invoke();
         }));
 
@@ -123,6 +124,7 @@ public class PantallaCongratulations : MonoBehaviour {
 
     public void MostrarPantalla(System.Action accionAlCerrar) {
         this.accionAlCerrar = accionAlCerrar;
+        ReiniciarAnimacion();
     	GameManager.instance.OcultarBannerSiDebo();
 
     	int rango = GameManager.instance.CalcularRango12Actual();
@@ -169,7 +171,6 @@ public class PantallaCongratulations : MonoBehaviour {
         {
         	case AccionUI.cerrar:
                 OcultarPantalla();
-                puedoClickarUnBoton = true;
                 break;
             case AccionUI.share:
             	int rango = GameManager.instance.CalcularRango12Actual();

@@ -79,7 +79,7 @@ public class PantallaPremium : MonoBehaviour
 	private void LanzarAd(){
 		// Clicks are blocked once the ad starts, so buy and restore can't run alongside it.
 		puedoClickarUnBoton = false;
-		if (GameManager.instance.publicidad.AlgunVideoDisponible ()) {
+		if (tipoPubliPermitida == TipoPubliPermitida.toda && GameManager.instance.publicidad.AlgunVideoDisponible ()) {
 			AudioManager.SharedInstance.MuteJuego (true);
 			GameManager.instance.publicidad.PonerVideo (delegate (bool ok) {
 				AudioManager.SharedInstance.MuteJuego (false);
@@ -88,8 +88,8 @@ public class PantallaPremium : MonoBehaviour
 				});
 			});
 		} else {
-			// Falls back to an interstitial when no rewarded video is ready; the caller gets the
-			// ad result either way.
+			// An interstitial when the caller allows only that, or when no rewarded video is ready;
+			// the caller gets the ad result either way.
 			GameManager.instance.publicidad.PonerInterstitial (delegate(bool ok) {
 				OcultarPantalla (delegate() {
 					delegado.Invoke (ok);

@@ -185,8 +185,9 @@ public class SelectorLiga : MonoBehaviour {
 				} else {
 					JugarLiga(4);
 					// Resets the gate even though JugarLiga may already have loaded the next
-					// scene; if the premium screen is shown, this allows clicks under it.
-					puedoClickarUnBoton = true;
+					// scene; while the premium screen is shown it stays closed until that screen
+					// reports back.
+					puedoClickarUnBoton = estadoPantallaParaBack != EstadoPantallaParaBackAndroid.mostrandoPremium;
 				}
 				break;
 
@@ -204,7 +205,7 @@ public class SelectorLiga : MonoBehaviour {
 					});
 				} else {
 					JugarLiga(5);
-					puedoClickarUnBoton = true;
+					puedoClickarUnBoton = estadoPantallaParaBack != EstadoPantallaParaBackAndroid.mostrandoPremium;
 				}
 				break;
 
@@ -222,7 +223,7 @@ public class SelectorLiga : MonoBehaviour {
 					});
 				} else {
 					JugarLiga(6);
-					puedoClickarUnBoton = true;
+					puedoClickarUnBoton = estadoPantallaParaBack != EstadoPantallaParaBackAndroid.mostrandoPremium;
 				}
 				break;
 

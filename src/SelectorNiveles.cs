@@ -255,11 +255,11 @@ public class SelectorNiveles : MonoBehaviour {
 
 	    // Hay que convertir a coordenadas del Canvas.
         var scaler = miCanvas.GetComponent<CanvasScaler>();
-        // referenceResolution.x is divided by Screen.height and y by Screen.width, and both terms
-        // are weighted by matchWidthOrHeight.
-        var standarResX = scaler.referenceResolution.x / Screen.height;
-        var standarResY = scaler.referenceResolution.y / Screen.width;
-        var standardRes = ((standarResX * (scaler.matchWidthOrHeight)) + (standarResY * (scaler.matchWidthOrHeight)));
+        // referenceResolution.x is divided by Screen.width and y by Screen.height, and the two are
+        // blended by matchWidthOrHeight (0 matches the width, 1 the height).
+        var standarResX = scaler.referenceResolution.x / Screen.width;
+        var standarResY = scaler.referenceResolution.y / Screen.height;
+        var standardRes = ((standarResX * (1f - scaler.matchWidthOrHeight)) + (standarResY * (scaler.matchWidthOrHeight)));
 
         // Bloque viven en el mismo canvas y ya hemos calculado el aspect ratio.
         Vector3 posicionDestino = new Vector3(posicionOriginal.x, posicionOriginal.y-(cantidadDeY/standardRes), posicionOriginal.z);

@@ -97,14 +97,12 @@ public class ServerManager : MonoBehaviour
 
 	public void Alta(string nick, Action<bool, string> delegado)
 	{
-		this.delegado = delegado;
-		StartCoroutine(CoAlta(nick));
+		StartCoroutine(CoAlta(nick, delegado));
 	}
 
 	public void Login(string user, string pass, Action<bool, string> delegado)
 	{
-		this.delegado = delegado;
-		StartCoroutine(CoLogin(user, pass));
+		StartCoroutine(CoLogin(user, pass, delegado));
 	}
 
 	public void EnviarResultado(string iduser, string idLiga, string nick, string puntos, string nivelMejorado, string idNivel, string movimientos, string idgamecenter, Action<bool, string> delegado)
@@ -266,7 +264,7 @@ public class ServerManager : MonoBehaviour
 		}
 	}
 
-	IEnumerator CoAlta(string nick)
+	IEnumerator CoAlta(string nick, Action<bool, string> delegado)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("nick", nick);
@@ -285,12 +283,12 @@ public class ServerManager : MonoBehaviour
 		{
 			if(delegado != null) 
 			{
-				delegado(false, www.text);
+				delegado(true, www.text);
 			}
 		}
 	}
 
-	IEnumerator CoLogin(string user, string pass)
+	IEnumerator CoLogin(string user, string pass, Action<bool, string> delegado)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("nick", user);
@@ -310,7 +308,7 @@ public class ServerManager : MonoBehaviour
 		{
 			if(delegado != null) 
 			{
-				delegado(false, www.text);
+				delegado(true, www.text);
 			}
 		}
 	}

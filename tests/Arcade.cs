@@ -14,6 +14,19 @@ public class Arcade
 	}
 
 	[Fact]
+	public void BajoLaPantallaPremiumDeLaLigaNoSePulsaNada()
+	{
+		Partida.ASelectorLiga();
+		PlayerPrefs.SetInt(GameManager.keyPartidasJugadasSinVerVideo, 10);
+		Partida.Orden("press SelectorLiga AccionUsuario liga4");
+		Engine.Esperar(1f);
+		Partida.Orden("press SelectorLiga AccionUsuario cerrar");
+		Engine.Esperar(1f);
+		Assert.Equal("SelectorLiga", Engine.escenaActual);
+		Partida.HastaEscena("GameArcade");
+	}
+
+	[Fact]
 	public void UnaSumaYElTableroLlenoAcabanConRecordYRanking()
 	{
 		PuntosArcade.FilaDeAbajo(Casilla.TipoCasilla.dos, Casilla.TipoCasilla.uno, Casilla.TipoCasilla.uno);

@@ -54,6 +54,22 @@ public class Deshacer
 		Engine.Esperar(3f);
 		Assert.Equal(backs - 1, GameManager.instance.backsQueTengo);
 		Assert.Contains("txtNumBacks_9_16: " + (backs - 1), Partida.Pantalla());
+
+		// Sin deshacer, la pantalla Premium sólo admite un intersticial.
+		GameManager.instance.backsQueTengo = 0;
+		Partida.Mover("fila 5 derecha");
+		System.IO.StringWriter salida = new System.IO.StringWriter();
+		System.IO.TextWriter antes = System.Console.Out;
+		System.Console.SetOut(salida);
+		try {
+			Partida.Orden("press GameScene AccionUsuario AccionUIBack");
+			Engine.Esperar(8f);
+		} finally {
+			System.Console.SetOut(antes);
+		}
+		Assert.Equal(100, GameManager.instance.backsQueTengo);
+		Assert.Contains("[ads] interstitial", salida.ToString());
+		Assert.DoesNotContain("[ads] rewarded", salida.ToString());
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class Pausa
@@ -35,5 +36,20 @@ public class Pausa
 		Engine.Esperar(1f);
 		Partida.Orden("press GameScene AccionUsuario AccionUIMenu");
 		Partida.HastaEscena("MenuPrincipal");
+	}
+
+	[Fact]
+	public void ElMenuDePausaSeEscalaConLaPantalla()
+	{
+		Partida.ALiga4();
+		// Pantalla del tamaño de referencia: una unidad del lienzo es un punto, y el gato espera
+		// media altura (100) más abajo.
+		Transform gatico = GameScene.instance.bloqueContinue.transform.Find("gatico");
+		float arriba = gatico.position.y;
+		GameScene.instance.AccionUsuario((int)GameScene.AccionUI.AccionUIMenuHome);
+		Assert.Equal(arriba - 50f, gatico.position.y, 3);
+		CanvasScaler escalado = GameScene.instance.canvasInGame.GetComponent<CanvasScaler>();
+		escalado.matchWidthOrHeight = 0f;
+		Assert.Equal(1f, GameManager.instance.CalcularFactorEscala(escalado), 3);
 	}
 }
