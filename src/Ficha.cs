@@ -570,11 +570,11 @@ public class Ficha : MonoBehaviour{
 			// Zero tiles use a different sprite depending on the board's gravity flag.
 			if(GeneradorTablero.instance.gravedad)
 			{
-				PonerSprite(juegoBase["num0"]);
+				PonerSprite(juegoBase["num0_gravity"]);
 			}
 			else 
 			{
-				PonerSprite(juegoBase["num0_gravity"]);
+				PonerSprite(juegoBase["num0"]);
 			}
 
 			//Respirar
@@ -966,8 +966,8 @@ public class Ficha : MonoBehaviour{
 		}
 		else 
 		{
-			// Range with an int upper bound excludes that bound, so this picks from 2 to total-1.
-			idleEscogido = UnityEngine.Random.Range(2,totalAnimacionesEspeciales);
+			// Range with an int upper bound excludes that bound, so this picks from 2 to total.
+			idleEscogido = UnityEngine.Random.Range(2,totalAnimacionesEspeciales + 1);
 		}
 
 		// A positive debug value overrides the random choice, including the blink.

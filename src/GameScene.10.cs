@@ -651,7 +651,7 @@ public partial class GameScene : MonoBehaviour
 			} else 
 			{
 				// The drag went below the start, so the move reverses. This mirrors the downward
-				// reset, except the arcade flags are not cleared here.
+				// reset, arcade flags included.
 				if (yDespuesDelTickSinIMan < yAntesDelTick) 
 				{
 					for (int k = 0; k < 6; k++) 
@@ -662,6 +662,15 @@ public partial class GameScene : MonoBehaviour
 
 					//si vamos a mover para atras, cortamos en ese mismo instante
 					futuroActual = futuroSiguiente (FuturoCasillas.DireccionMovimiento.abajo, futuro.columna);
+
+					if (GeneradorTablero.instance.miEscenaJuego == GeneradorTablero.EscenaJuego.EscenaJuegoArcade) 
+					{
+						for (int n = 0; n < 6; n++) {
+							instance.datosTablero [n, ultimaColumna].fichaQueCaeDetenidaParaMovimientoVerticalTerminando = false;
+							instance.datosTablero [n, ultimaColumna].fichaQueHaCaidoMientrasEstabaMoviendo = false;
+						}
+					}
+
 					ReiniciarFuturicoActual();
 					break;
 

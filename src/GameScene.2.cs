@@ -518,9 +518,9 @@ public partial class GameScene : MonoBehaviour
 			}
 		}
 	
-		// The piece goes one row above the topmost tile. If that tile is in row 0, the index
-		// becomes -1.
-		int rowEnQuePondremos = filaPrimeroDesdeArriba - 1;
+		// The piece goes one row above the topmost tile. With no tile in the column, or the topmost
+		// in row 0, it keeps its own row.
+		int rowEnQuePondremos = filaPrimeroDesdeArriba > 0 ? filaPrimeroDesdeArriba - 1 : tramoCaidaPiezaActual;
 		misFichas[rowEnQuePondremos, ultimaColumna].DefinirTipo(fichaConvertida.miTipoCasilla);
 		Vector3 posicionParaCortar = new Vector3(
 			posicionPrimeroDesdeArriba.x, 
@@ -761,7 +761,7 @@ public partial class GameScene : MonoBehaviour
 
 				// ------
 
-				nuevaPieza = (GameObject)Instantiate(nuevaPiezaIds, pInicioCaidaPieza, new Quaternion(0f, 0f, 0f, 0f));
+				nuevaPieza = (GameObject)Instantiate(nuevaPiezaIds, pInicioCaidaPieza, Quaternion.identity);
 				Destroy(nuevaPiezaIds);
 
 				// --------------------------------------------------

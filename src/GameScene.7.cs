@@ -579,7 +579,7 @@ public partial class GameScene : MonoBehaviour {
 				}
 				break;
 			case GameManager.EstadoNivel.EstadoNivelPasadoConPerfect:
-				tipoAnimacionLevelClear = TipoAnimacionLevelClear.SinBaileAlgunoConSoloPuntosClear;
+				tipoAnimacionLevelClear = TipoAnimacionLevelClear.SinBaileAlgunoConMaximoDePuntos;
 				break;
 			}
 		}

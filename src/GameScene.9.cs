@@ -660,9 +660,7 @@ public partial class GameScene : MonoBehaviour {
                         float algo = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
                         float delt = algo + 2 * repetidores * algo;
                         float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, delt, rDeltaPretendido - 0.4f);
-                        // Only here the offset is divided by the squash factor a second time; the
-                        // leftward version does not divide it again.
-                        px2 += deltaEscaladoFusionHacia0 / mimultiplicador;
+                        px2 += deltaEscaladoFusionHacia0;
                     }
                 }
             }

@@ -90,7 +90,7 @@ public class GeneradorTablero : MonoBehaviour {
 
 			if (CalidadManager.CalidadSegunDispositivo() == CalidadManager.Calidad.baja){
 						numEstrellitas = Random.Range(5, 15);
-			}else if (CalidadManager.CalidadSegunDispositivo() == CalidadManager.Calidad.baja){
+			}else if (CalidadManager.CalidadSegunDispositivo() == CalidadManager.Calidad.normal){
 						numEstrellitas = Random.Range(15, 25);
 			}else{
 					numEstrellitas = Random.Range(30, 51);
@@ -272,7 +272,7 @@ public class GeneradorTablero : MonoBehaviour {
 					}else{
 							string PREF_NIVEL = "nivel";
 							if (Debugs.ForzarNivel != 0){
-								PlayerPrefs.SetInt(PREF_NIVEL, 1);
+								PlayerPrefs.SetInt(PREF_NIVEL, Debugs.ForzarNivel);
 							}
 
 							int NIVEL_POR_DEFECTO = 1;
@@ -409,8 +409,9 @@ public class GeneradorTablero : MonoBehaviour {
 		float topEspacioDeseado = 0;
 		float lastCameraTopY = bounds.max.y - topEspacioDeseado;
 		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y + lastCameraTopY / 2, Camera.main.transform.position.z);
-	 	// Storing the level here keeps the clamped or default value; arcade never writes it.
-	 	if (miEscenaJuego != EscenaJuego.EscenaJuegoArcade){
+	 	// Storing the level here keeps the clamped or default value; only world 0 boards, which
+	 	// read it, write it.
+	 	if (miEscenaJuego != EscenaJuego.EscenaJuegoArcade && GameManager.instance.mundoActual == 0 && GameManager.instance.estadoTuto == GameManager.EstadoTutorial.NoHayTuto){
 			PlayerPrefs.SetInt("nivel", this.nivel);
 	 	}
 	}

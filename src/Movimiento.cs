@@ -312,6 +312,7 @@ public class Movimiento {
 			entradaAlFinal[n] = futuricos[0].futuro.entrada[n];
 		}
 
+		List<FuturoGuardado> futuricosOriginales = new List<FuturoGuardado>(futuricos);
 		List<FuturoGuardado> futurosRealesRevertidos = new List<FuturoGuardado>();
 		futurosRealesRevertidos.Add(new FuturoGuardado(futuricos[futuricos.Count-1]));
 		futuricos.RemoveAt(futuricos.Count-1);
@@ -343,12 +344,12 @@ public class Movimiento {
 			n2++;
 		}
 
-		// Only the iteration limit ends here; futuricos is left with the unmatched steps and the
-		// last step is gone.
+		// Only the iteration limit ends here; futuricos is given back all its steps.
 		if (n2 >= 1000)
 		{
 			if (Debugs.Logs)
 				Debug.LogError("Ha saltado el seguro del while determinando futuricos absurdos... WTF?!");
+			futuricos = futuricosOriginales;
 			return;
 		}
 

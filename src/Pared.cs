@@ -273,8 +273,9 @@ public class Pared : Ficha {
 								srCurvaSupDcha.sprite = piedras["Curva_SUP-DCHA-LLENA"];
 							} else {
 								srCurvaSupDcha.sprite = piedras["Curva_SUP-DCHA"];
-								// An open top-right curve resets the top edge to its "-S" sprite.
-								srBordeSup.sprite = piedras["Borde_SUP-S"];
+								// An open top-right curve resets the top edge to its plain sprite,
+								// not the "-S" one.
+								srBordeSup.sprite = piedras["Borde_SUP"];
 							}
 						}
 					}

@@ -188,7 +188,7 @@ public class PuzzleManager : MonoBehaviour
 			seguroBucle--;
 		}
 
-		if(seguroBucle < 0 && Debugs.Logs)
+		if(!escapeFusiones && Debugs.Logs)
 		{
 			Debug.LogError("Ha saltado el seguro de bucle para mirar fusiones... WTF ?!?!");
 		}
@@ -314,7 +314,7 @@ public class PuzzleManager : MonoBehaviour
 		for(int i = 0; i < futuro.fusiones.Count; i++)
 		{
 			int posDerecha = futuro.fusiones[i].indice;
-			int tammanoFusion = fila[ posDerecha ].valor;
+			int tammanoFusion = futuro.fusiones[i].valorFusion;
 			for(int j = tammanoFusion, k = 0; k < j; k++)
 			{
 				futuro.tiposMovimiento[ -k + posDerecha ] = FuturoCasillas.TipoMovimiento.fusion;

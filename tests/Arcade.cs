@@ -50,6 +50,25 @@ public class Arcade
 		Engine.Esperar(120f);
 		Assert.Equal(1, PlayerPrefs.GetInt("totalpartidasjugadas"));
 	}
+
+	[Fact]
+	public void UnaColumnaVaciaSujetaHaciaArribaRecibeLaPiezaQueCae()
+	{
+		// La pieza que cae ahora va a la columna 0; la siguiente, a la columna 1, vacía.
+		PuntosArcade.FilaDeAbajo(Casilla.TipoCasilla.dos, Casilla.TipoCasilla.uno, Casilla.TipoCasilla.uno);
+		Engine.Esperar(2.5f);
+		// El dedo sube la columna 1 y la sujeta hasta que la pieza llega abajo.
+		Vector3 desde = Camera.main.WorldToScreenPoint(GeneradorTablero.instance.posicionesFichasBienCentraditas[3, 1]);
+		Input.Tocar(new Vector2(desde.x, desde.y), TouchPhase.Began);
+		for (int i = 1; i <= 100; i++) {
+			Engine.Fotograma();
+			Input.Tocar(new Vector2(desde.x, desde.y + Mathf.Min(i, 10) * 5), TouchPhase.Moved);
+		}
+		Engine.Fotograma();
+		Input.Tocar(new Vector2(desde.x, desde.y + 50), TouchPhase.Ended);
+		Engine.Esperar(1f);
+		Assert.False(GeneradorTablero.instance.casillas[5, 1].casillica.vacia);
+	}
 }
 
 public class PuntosArcade

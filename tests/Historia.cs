@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -47,5 +48,24 @@ public class Historia
 		string mapa = Partida.Pantalla();
 		Assert.Contains("nivel1/btn [BotonSubnivel]", mapa);
 		Assert.Contains("nivel2/btn/Text: 1.2", mapa);
+	}
+
+	[Fact]
+	public void UnNivelDeLaHistoriaNoPisaElNivelGuardadoDelMundoCero()
+	{
+		Partida.AlMapa();
+		PlayerPrefs.SetInt("nivel", 3);
+		Partida.Abrir(1, 1);
+		Assert.Equal(3, PlayerPrefs.GetInt("nivel"));
+	}
+
+	[Fact]
+	public void LaCurvaAbiertaArribaALaDerechaDejaElBordeDeArribaSinSombra()
+	{
+		Partida.AlMapa();
+		Partida.Abrir(1, 1);
+		// La esquina de abajo a la izquierda del marco tiene esa curva abierta.
+		Pared esquina = Engine.Objetos.SelectMany(o => o.GetComponents<Pared>()).First(p => p.srCurvaSupDcha.sprite != null && p.srCurvaSupDcha.sprite.name == "Curva_SUP-DCHA");
+		Assert.Equal("Borde_SUP", esquina.srBordeSup.sprite.name);
 	}
 }
