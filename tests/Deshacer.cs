@@ -58,18 +58,13 @@ public class Deshacer
 		// Sin deshacer, la pantalla Premium sólo admite un intersticial.
 		GameManager.instance.backsQueTengo = 0;
 		Partida.Mover("fila 5 derecha");
-		System.IO.StringWriter salida = new System.IO.StringWriter();
-		System.IO.TextWriter antes = System.Console.Out;
-		System.Console.SetOut(salida);
-		try {
+		string salida = Partida.Salida(() => {
 			Partida.Orden("press GameScene AccionUsuario AccionUIBack");
 			Engine.Esperar(8f);
-		} finally {
-			System.Console.SetOut(antes);
-		}
+		});
 		Assert.Equal(100, GameManager.instance.backsQueTengo);
-		Assert.Contains("[ads] interstitial", salida.ToString());
-		Assert.DoesNotContain("[ads] rewarded", salida.ToString());
+		Assert.Contains("[ads] interstitial", salida);
+		Assert.DoesNotContain("[ads] rewarded", salida);
 	}
 
 	[Fact]

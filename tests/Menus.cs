@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -55,16 +53,9 @@ public class Menus
 	public void ElSoporteEnviaUnCorreoConLosDatosDelJuego()
 	{
 		AlMenu();
-		StringWriter salida = new StringWriter();
-		TextWriter antes = Console.Out;
-		Console.SetOut(salida);
-		try {
-			Partida.Orden("press MenuPrincipalScene AccionUsuario Soporte");
-		} finally {
-			Console.SetOut(antes);
-		}
-		Assert.Contains("mail", salida.ToString());
-		Assert.Contains("XP: " + GameManager.instance.MiXP, salida.ToString());
+		string salida = Partida.Salida(() => Partida.Orden("press MenuPrincipalScene AccionUsuario Soporte"));
+		Assert.Contains("mail", salida);
+		Assert.Contains("XP: " + GameManager.instance.MiXP, salida);
 	}
 
 	[Fact]

@@ -158,6 +158,20 @@ public static class Partida
 		Engine.Esperar(10f);
 	}
 
+	/// <summary>Lo que los sustitutos escriben en la consola mientras pasa lo dado.</summary>
+	public static string Salida(Action accion)
+	{
+		StringWriter salida = new StringWriter();
+		TextWriter antes = Console.Out;
+		Console.SetOut(salida);
+		try {
+			accion();
+		} finally {
+			Console.SetOut(antes);
+		}
+		return salida.ToString();
+	}
+
 	public static T Componente<T>() where T : Component
 	{
 		return Engine.Objetos.SelectMany(o => o.GetComponents<T>()).FirstOrDefault();
