@@ -21,7 +21,6 @@ public class Casilla
 		pared,
 		
 	}
-	private static Dictionary <string, int> su;
 	public TipoCasilla miTipoCasilla;
 	public string tipo;
 	public int valor;

@@ -154,8 +154,6 @@ public class Ficha : MonoBehaviour{
 	private WaitForSeconds esperaHello = new WaitForSeconds(0.05f);
 	public int identificadorFicha;
 
-	private static Dictionary<string, int> sv;
-
 	public GameObject bloqueRespirar;
 	private GameObject cuerpoRespirar;
 	private GameObject patasRespirar;
