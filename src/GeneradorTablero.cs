@@ -403,9 +403,9 @@ public class GeneradorTablero : MonoBehaviour {
 		float posCentroTablaY = ((tableroY + 1) * casillaOffsetV) / 2 * -1;
 		Vector3 v3NuevaPosCam = new Vector3(posCentroTablaX, posCentroTablaY, -1);
 		Camera.main.transform.position = v3NuevaPosCam;
-		float vertical =  (float)Screen.width / (float)Screen.height;
-		float horizontal = Camera.main.orthographicSize * 2;
-		Bounds bounds = new Bounds(Camera.main.transform.position, new Vector3(horizontal * vertical, horizontal, 0));
+		float aspecto =  (float)Screen.width / (float)Screen.height;
+		float altoVista = Camera.main.orthographicSize * 2;
+		Bounds bounds = new Bounds(Camera.main.transform.position, new Vector3(altoVista * aspecto, altoVista, 0));
 		float topEspacioDeseado = 0;
 		float lastCameraTopY = bounds.max.y - topEspacioDeseado;
 		Camera.main.transform.position = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y + lastCameraTopY / 2, Camera.main.transform.position.z);
