@@ -124,8 +124,8 @@ public class SelectorNiveles : MonoBehaviour {
 
 		// Cálculo textos de navegación y disposición de botones.
 		int k = GameManager.instance.ultimaPaginaMundos + 1;
-		// The total is written as a fixed 3, not paginasDesbloqueadas; page 0 shows "1 de 3".
-		textoPagina.text = k + " de " + 3;
+		// The total is the fixed page count, not paginasDesbloqueadas; page 0 shows "1 de 3".
+		textoPagina.text = k + " de " + GameManager.kPaginasMundos;
 
         // MONTAMOS TODOS LOS BOTONERS
 
@@ -317,7 +317,7 @@ public class SelectorNiveles : MonoBehaviour {
 
        	// Converts the global world number to a 1..9 slot on the current page: world 12 on page 1
        	// gives k = 3.
-       	int k = GameManager.instance.mundoActual - (GameManager.instance.ultimaPaginaMundos * 9);
+       	int k = GameManager.instance.mundoActual - (GameManager.instance.ultimaPaginaMundos * GameManager.kMundosPorPagina);
         JSONArray mundos = (JSONArray)jsonMundos[GameManager.instance.ultimaPaginaMundos]["mundos"];
 		int max = mundos[k-1]["max"].AsInt; 
 		bool gravedad = mundos[k-1]["gravedad"].AsBool;
@@ -487,7 +487,7 @@ public class SelectorNiveles : MonoBehaviour {
 			int max = mundos[i-1]["max"].AsInt;
 			bool gravedad = mundos[i-1]["gravedad"].AsBool;
             // Global world number: page 1, slot 4 gives 13.
-            int mundoMontar = GameManager.instance.ultimaPaginaMundos * 9 + i;
+            int mundoMontar = GameManager.instance.ultimaPaginaMundos * GameManager.kMundosPorPagina + i;
             
 			string cadenaAux = LanguageManager.instance.DameTexto("niveles_stage") + " " + mundoMontar.ToString(); 
 			textosMundos[i].text = cadenaAux;
@@ -561,7 +561,7 @@ public class SelectorNiveles : MonoBehaviour {
 			int perfects = GameManager.instance.DimeLosPerfectsDelMundo(mundoMontar);
 			// Records the first slot on this page with fewer than 9 perfects; it pulses only if no
 			// next-to-play world is on this page.
-			if (perfects<9 && mundoPerteneceCarretera==-1)
+			if (perfects<GameManager.kNivelesPorMundo && mundoPerteneceCarretera==-1)
 			{
 				mundoPerteneceCarretera=i;
 			}
@@ -590,7 +590,7 @@ public class SelectorNiveles : MonoBehaviour {
 			}	
 
 			// La última página tiene que estar deshabilitada. Esto decore.
-			if (GameManager.instance.ultimaPaginaMundos + 1 == 3 && i >= 7)
+			if (GameManager.instance.ultimaPaginaMundos + 1 == GameManager.kPaginasMundos && i >= 7)
 			{
 				GameObject comingSoon = bloqueMundo.transform.Find("mundo"+i+"/txtComingSoon").gameObject;
 				comingSoon.SetActive(true);
@@ -703,7 +703,7 @@ public class SelectorNiveles : MonoBehaviour {
 		else
 		{	
 			// The slot 1..9 becomes a global world number using the current page.
-			GameManager.instance.mundoActual = (GameManager.instance.ultimaPaginaMundos*9)+mundo;
+			GameManager.instance.mundoActual = (GameManager.instance.ultimaPaginaMundos*GameManager.kMundosPorPagina)+mundo;
 
 			ConfigurarBloqueNivelesParaMundo();
 
