@@ -48,30 +48,30 @@ public class Movimiento {
 			if (futuro.tipoMov == FuturoCasillas.DireccionMovimiento.derecha )
 			{
 				if (futuro.EsMovimientoLibre())
-					deltaObjetivo = 0.86205f * avanzeCasillasMovimientoLibre - 0.02f;  
+					deltaObjetivo = GeneradorTablero.casillaOffsetH * avanzeCasillasMovimientoLibre - 0.02f;  
 				else
-					deltaObjetivo = 0.86205f - 0.02f;
+					deltaObjetivo = GeneradorTablero.casillaOffsetH - 0.02f;
 			}
 			else if (futuro.tipoMov == FuturoCasillas.DireccionMovimiento.izquierda )
 			{
 				if (futuro.EsMovimientoLibre())
-					deltaObjetivo = -0.86205f * avanzeCasillasMovimientoLibre + 0.02f;
+					deltaObjetivo = -GeneradorTablero.casillaOffsetH * avanzeCasillasMovimientoLibre + 0.02f;
 				else
-					deltaObjetivo = -0.86205f + 0.02f;
+					deltaObjetivo = -GeneradorTablero.casillaOffsetH + 0.02f;
 			}
 			else if (futuro.tipoMov == FuturoCasillas.DireccionMovimiento.abajo )
 			{
 				if (futuro.EsMovimientoLibre())
-					deltaObjetivo = -1.0806515f * avanzeCasillasMovimientoLibre + 0.02f;
+					deltaObjetivo = -GeneradorTablero.casillaOffsetV * avanzeCasillasMovimientoLibre + 0.02f;
 				else
-					deltaObjetivo = -1.0806515f + 0.02f;
+					deltaObjetivo = -GeneradorTablero.casillaOffsetV + 0.02f;
 			}
 			else if (futuro.tipoMov == FuturoCasillas.DireccionMovimiento.arriba )
 			{
 				if (futuro.EsMovimientoLibre())
-					deltaObjetivo =  1.0806515f * avanzeCasillasMovimientoLibre - 0.02f;
+					deltaObjetivo =  GeneradorTablero.casillaOffsetV * avanzeCasillasMovimientoLibre - 0.02f;
 				else
-					deltaObjetivo = 1.0806515f - 0.02f;
+					deltaObjetivo = GeneradorTablero.casillaOffsetV - 0.02f;
 			}
 
 			if (Debugs.Logs)
