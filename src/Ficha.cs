@@ -1512,7 +1512,7 @@ public class Ficha : MonoBehaviour{
 		}
 		else if(deltaNormalizado >= finTramoPegarse && deltaNormalizado < inicioTercerTramoComer)
 		{
-			frameActual = (int)maxSpriteComer;
+			frameActual = maxSpriteComer;
 		}
 		else 
 		{
@@ -1522,7 +1522,7 @@ public class Ficha : MonoBehaviour{
 			}
 			else 
 			{
-				frameActual = (int)maxSpriteComer;
+				frameActual = maxSpriteComer;
 			}
 		}
 
