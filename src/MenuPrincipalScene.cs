@@ -370,10 +370,10 @@ public class MenuPrincipalScene : MonoBehaviour
 
         // SpriteState is a struct, so it is built fully and then assigned back to the Button.
         // Editing button.spriteState in place would change only a copy.
-        SpriteState sss;
-        sss = new SpriteState();
-        sss.pressedSprite = SpritesManager.instance.interfaz[imagenPresionadaSonido];
-        botonSonido.GetComponent<Button>().spriteState = sss;
+        SpriteState estadoSprites;
+        estadoSprites = new SpriteState();
+        estadoSprites.pressedSprite = SpritesManager.instance.interfaz[imagenPresionadaSonido];
+        botonSonido.GetComponent<Button>().spriteState = estadoSprites;
         botonSonido.GetComponent<Image>().sprite = SpritesManager.instance.interfaz[imagenSonido];
 
 
@@ -391,9 +391,9 @@ public class MenuPrincipalScene : MonoBehaviour
             imagenPresionadaMusica = "botoncitos-SM_BotonMusica-ON_OFF";
         }
 
-        sss = new SpriteState();
-        sss.pressedSprite = SpritesManager.instance.interfaz[imagenPresionadaMusica];
-        botonMusica.GetComponent<Button>().spriteState = sss;
+        estadoSprites = new SpriteState();
+        estadoSprites.pressedSprite = SpritesManager.instance.interfaz[imagenPresionadaMusica];
+        botonMusica.GetComponent<Button>().spriteState = estadoSprites;
         botonMusica.GetComponent<Image>().sprite = SpritesManager.instance.interfaz[imagenMusica];
 
     }
@@ -656,7 +656,7 @@ public class MenuPrincipalScene : MonoBehaviour
 
         // The position is read before SetActive, and the first read becomes the in-screen position
         // for all later opens.
-        Vector3 catPosition = desplegableIzquierdo.GetComponent<RectTransform>().position;
+        Vector3 posicionMenu = desplegableIzquierdo.GetComponent<RectTransform>().position;
 
 
         desplegableIzquierdo.SetActive(true);
@@ -664,8 +664,8 @@ public class MenuPrincipalScene : MonoBehaviour
         if (!posicionesDesplegableIzdoCalculadas)
         {
             posicionesDesplegableIzdoCalculadas = true;
-            posicionInScreenDesplegableIzdo = catPosition;
-            posicionOutScreenDesplegableIzdo = new Vector3(catPosition.x, catPosition.y - altoMenu, catPosition.z);
+            posicionInScreenDesplegableIzdo = posicionMenu;
+            posicionOutScreenDesplegableIzdo = new Vector3(posicionMenu.x, posicionMenu.y - altoMenu, posicionMenu.z);
         }
 
 
@@ -727,7 +727,7 @@ public class MenuPrincipalScene : MonoBehaviour
 
             }
 
-            Vector3 catPosition = desplegableDerecho.GetComponent<RectTransform>().position;
+            Vector3 posicionMenu = desplegableDerecho.GetComponent<RectTransform>().position;
             posicionesDesplegableDerechoCalculadas = true;
             CanvasScaler canvas = canvasPrincipal.GetComponent<CanvasScaler>();
             // escala converts reference units to world units. Example: a reference of 750×1334, a
@@ -738,8 +738,8 @@ public class MenuPrincipalScene : MonoBehaviour
             float mulTX = mulX * canvas.matchWidthOrHeight;
             float mulTY = mulY * canvas.matchWidthOrHeight;
             float escala = mulTX + mulTY;
-            posicionInScreenDesplegableDcho = new Vector3(catPosition.x, catPosition.y - alturaBanner / escala, catPosition.z);
-            posicionOutScreenDesplegableDcho = new Vector3(catPosition.x, catPosition.y - altoMenu / escala, catPosition.z);
+            posicionInScreenDesplegableDcho = new Vector3(posicionMenu.x, posicionMenu.y - alturaBanner / escala, posicionMenu.z);
+            posicionOutScreenDesplegableDcho = new Vector3(posicionMenu.x, posicionMenu.y - altoMenu / escala, posicionMenu.z);
         }
 
         desplegableDerecho.GetComponent<RectTransform>().position = posicionOutScreenDesplegableDcho;
@@ -778,7 +778,7 @@ public class MenuPrincipalScene : MonoBehaviour
         float altoMenu = desplegableCentral.GetComponent<RectTransform>().rect.height;
 
 
-        Vector3 catPosition = desplegableCentral.GetComponent<RectTransform>().position;
+        Vector3 posicionMenu = desplegableCentral.GetComponent<RectTransform>().position;
 
 
         desplegableCentral.SetActive(true);
@@ -786,8 +786,8 @@ public class MenuPrincipalScene : MonoBehaviour
         if (!posicionesDesplegableCentralCalculadas)
         {
             posicionesDesplegableCentralCalculadas = true;
-            posicionInScreenDesplegableCentral = catPosition;
-            posicionOutScreenDesplegableCentral = new Vector3(catPosition.x, catPosition.y - altoMenu, catPosition.z);
+            posicionInScreenDesplegableCentral = posicionMenu;
+            posicionOutScreenDesplegableCentral = new Vector3(posicionMenu.x, posicionMenu.y - altoMenu, posicionMenu.z);
         }
 
 
