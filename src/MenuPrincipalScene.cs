@@ -847,7 +847,7 @@ public class MenuPrincipalScene : MonoBehaviour
                              // Rank 3 or higher gets the coming-soon text. Lower ranks are told
                              // which rank is needed, with "@" in the template replaced by the
                              // upper-cased name of rank 3.
-                             if (GameManager.instance.CalcularRango12Actual() >= 3)
+                             if (GameManager.instance.CalcularRango12Actual() >= Environment.rangoRequeridoParaYumiverse)
                              {
                                  canvasAlerta.SetActive(true);
 
