@@ -195,24 +195,24 @@ public class LevelEditorScene : MonoBehaviour {
 	/// Otherwise the order is vacio, pared, zero, uno, dos and upward, wrapping back to vacio after
 	/// the highest digit allowed. With numObjetivo 3 the order is dos, tres, vacio.
 	/// </summary>
-	Casilla.TipoCasilla rotarPositivo(Casilla.TipoCasilla I) 
+	Casilla.TipoCasilla rotarPositivo(Casilla.TipoCasilla tipo) 
 	{
 		if (numObjetivo == 0) {
-			if (I == Casilla.TipoCasilla.vacio)
+			if (tipo == Casilla.TipoCasilla.vacio)
 				return Casilla.TipoCasilla.pared;
 			else
 				return Casilla.TipoCasilla.vacio;
 		}
 
 		if (numObjetivo == 1) {
-			if (I == Casilla.TipoCasilla.vacio)
+			if (tipo == Casilla.TipoCasilla.vacio)
 				return Casilla.TipoCasilla.zero;
 			else
 				return Casilla.TipoCasilla.vacio;
 		}
 			
 		
-		switch (I)
+		switch (tipo)
 		{
 		case Casilla.TipoCasilla.pared:
 			return Casilla.TipoCasilla.zero;
