@@ -594,8 +594,7 @@ public class SelectorNiveles : MonoBehaviour {
 			{
 				GameObject comingSoon = bloqueMundo.transform.Find("mundo"+i+"/txtComingSoon").gameObject;
 				comingSoon.SetActive(true);
-				GameObject cajaCasco = caja.GetComponent<Image>().gameObject; 
-				cajaCasco.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.3f);
+				caja.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.3f);
 				ficha.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.3f);
 
 				Button misBotonesMundos = boton.GetComponent<Button>();
