@@ -65,7 +65,6 @@ public class PantallaHelp : MonoBehaviour
 
 	void Update () {
 		if (this.skipDeFrames > PantallaHelp.kFramesQueMeSaltoParaMirarPagina) {
-			int paginaActual = this.myScroll.CurrentPage;
 			// CurrentScreen is zero-based, hence the +1; screen 0 reads "help 1/4".
 			this.txtPaginaActual.text =  LanguageManager.instance.DameTexto ("help")+" "+(this.myScroll.CurrentScreen()+1)+"/4";
 

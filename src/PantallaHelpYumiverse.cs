@@ -61,7 +61,6 @@ public class PantallaHelpYumiverse : MonoBehaviour
 
 	void Update () {
 		if (this.skipDeFrames > PantallaHelpYumiverse.kFramesQueMeSaltoParaMirarPagina) {
-			int paginaActual = this.myScroll.CurrentPage;
 			// Zero-based screen plus one over a fixed total of 3; adding a page means changing
 			// this divisor and the one in RefrescarIdioma.
 			this.txtPaginaActual.text =  LanguageManager.instance.DameTexto ("help")+" "+(this.myScroll.CurrentScreen()+1)+"/3";

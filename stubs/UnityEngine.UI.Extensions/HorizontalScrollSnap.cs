@@ -20,7 +20,6 @@ namespace UnityEngine.UI.Extensions
         }
 
         Transform Content { get { return transform.Find("Content"); } }
-        public int CurrentPage { get { return CurrentScreen(); } }
         public int CurrentScreen()
         {
             actual = System.Math.Clamp(actual, 0, System.Math.Max(0, Content.childCount - 1));
