@@ -349,25 +349,25 @@ public class LogoAnimadoScene : MonoBehaviour {
 	{
 		// calculo que ratio tiene la pantalla, me quedo con 9:16, 2:3 o 3:4
 		GameManager.AspectRatio miAspectRatio = GameManager.AspectRatio.AspectRatio_9_16;
-		float mMaxima, mActual;
+		float mMinima, mActual;
 		float myAspect = Camera.main.aspect;
 		float restaRatioBase = Mathf.Abs(myAspect - 3.0f / 4.0f);
 		float restaRatio16_9 = Mathf.Abs(myAspect - 9.0f / 16.0f);
 		float restaRatio3_2 = Mathf.Abs(myAspect - 0.67f);
 
-		mMaxima = restaRatio16_9;
+		mMinima = restaRatio16_9;
 
 		mActual = restaRatio3_2;
 
-		if (mActual < mMaxima) {
-			mMaxima = mActual;
+		if (mActual < mMinima) {
+			mMinima = mActual;
 			miAspectRatio = GameManager.AspectRatio.AspectRatio_2_3;
 		}
 
 		mActual = restaRatioBase;
 
-		if (mActual < mMaxima) {
-			mMaxima = mActual;
+		if (mActual < mMinima) {
+			mMinima = mActual;
 			miAspectRatio = GameManager.AspectRatio.AspectRatio_3_4;
 		}
 
