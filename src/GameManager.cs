@@ -211,19 +211,19 @@ public class GameManager : MonoBehaviour {
 			{
 			
 			case 0:
-				if(totalPartidas >= kPosicionesPorDebajoQueIndicaServer)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerPrimeraVezPantallaRate)
 				{
 					paso = true;
 				}
 				break;
 			case 1:
-				if(totalPartidas >= 30)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerSegundaVezPantallaRate)
 				{
 					paso = true;
 				}
 				break;
 			case 2:
-				if(totalPartidas >= 60)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerTerceraVezPantallaRate)
 				{
 					paso = true;
 				}
@@ -651,7 +651,7 @@ public class GameManager : MonoBehaviour {
 	public void HeVistoVideoParaPistas()
 	{
 		int pistasActuales = DimePistasQueTengo ();
-		pistasActuales += 3;
+		pistasActuales += Environment.pistasPorVideo;
 		instance.pistasQueTengo = pistasActuales;
 		PlayerPrefs.SetInt (keyPistas, pistasActuales);
 		GameScene.instance.ActualizarNumeroDePistas ();
@@ -683,8 +683,8 @@ public class GameManager : MonoBehaviour {
 		} 
 		else
 		{
-			PlayerPrefs.SetInt (keyPistas, kPosicionesPorDebajoQueIndicaServer);
-			pistasActuales = kPosicionesPorDebajoQueIndicaServer;
+			PlayerPrefs.SetInt (keyPistas, Environment.pistasQueDamosIniciales);
+			pistasActuales = Environment.pistasQueDamosIniciales;
 		}
 		return pistasActuales;
 	}
