@@ -398,7 +398,7 @@ public class GameManager : MonoBehaviour {
 		case RangoJuego.RangoJuegoJedaiI:
 		case RangoJuego.RangoJuegoJedaiII:
 		case RangoJuego.RangoJuegoJedaiIII:
-			rango = kPosicionesPorDebajoQueIndicaServer;
+			rango = 10;
 			break;
 		case RangoJuego.RangoJuegoSenseiI:
 		case RangoJuego.RangoJuegoSenseiII:
@@ -1600,7 +1600,7 @@ public class GameManager : MonoBehaviour {
 				Debug.Log("*** exportando mundo:" + i);
 			}
 			Dictionary<int,JSONArray> diccionarioArrays = new Dictionary<int, JSONArray>();
-			for(int j = 0; j < kPosicionesPorDebajoQueIndicaServer; j++)
+			for(int j = 0; j < 10; j++)
 			{
 				diccionarioArrays.Add(j, new JSONArray());
 			}
@@ -1614,7 +1614,7 @@ public class GameManager : MonoBehaviour {
 				arrayDelNivel.Add (lvlActual);
 			}
 
-			for(int key = 0; key < kPosicionesPorDebajoQueIndicaServer; key++)
+			for(int key = 0; key < 10; key++)
 			{
 				if(diccionarioArrays.ContainsKey(key))
 				{
