@@ -922,13 +922,13 @@ public class GameManager : MonoBehaviour {
 		{
 			return EstadoNivel.EstadoNivelPasadoSinPerfect;
 		}
-		EstadoNivel misterio = EstadoNivel.EstadoNivelNoPasado;
+		EstadoNivel estado = EstadoNivel.EstadoNivelNoPasado;
 		string keyValue = mundo + "-" + nivel;
 		if(PlayerPrefs.HasKey(keyValue))
 		{
-			misterio = (EstadoNivel)PlayerPrefs.GetInt(keyValue);
+			estado = (EstadoNivel)PlayerPrefs.GetInt(keyValue);
 		}
-		return misterio; 
+		return estado; 
 	}
 	#endregion
 
@@ -1287,7 +1287,7 @@ public class GameManager : MonoBehaviour {
 		{
 			idAnuncio = datos ["anuncios"] [0] ["id_anuncio"].Value;
 			textoAnuncio = datos ["anuncios"] [0] ["texto"].Value;
-			urlAnuncio = datos ["anuncios"] [0] ["url"].Value.ToString();
+			urlAnuncio = datos ["anuncios"] [0] ["url"].Value;
 			if (PlayerPrefs.HasKey (keyIdAnuncio))
 			{
 				string idMio = PlayerPrefs.GetString (keyIdAnuncio);
@@ -1772,8 +1772,8 @@ public class GameManager : MonoBehaviour {
 	{
 		JSONArray lista = new JSONArray ();
 
-		TextAsset maximosYMinimos = Resources.Load<TextAsset> ("puzzlesGenerados");
-		StringReader reader = new StringReader (maximosYMinimos.text);
+		TextAsset puzzlesGenerados = Resources.Load<TextAsset> ("puzzlesGenerados");
+		StringReader reader = new StringReader (puzzlesGenerados.text);
 		string line;
 
 		JSONClass unNivel = new JSONClass ();
