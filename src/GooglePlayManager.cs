@@ -27,15 +27,15 @@ public class GooglePlayManager : SocialBaseManager
 
         // The league numbers here must match those passed to IdBoardParaLigaArcade below, or a
         // record lands on the wrong board.
-        int recordTA = GameManager.instance.DameMiRecordArcade(4);
-        int recordC = GameManager.instance.DameMiRecordArcade(5);
-        int recordTM = GameManager.instance.DameMiRecordArcade(6);
-        int recordBella = GameManager.instance.MiXP;
+        int recordLiga4 = GameManager.instance.DameMiRecordArcade(4);
+        int recordLiga5 = GameManager.instance.DameMiRecordArcade(5);
+        int recordLiga6 = GameManager.instance.DameMiRecordArcade(6);
+        int xp = GameManager.instance.MiXP;
 
-        ReportScore(recordTA, GameManager.instance.IdBoardParaLigaArcade(4));
-        ReportScore(recordC, GameManager.instance.IdBoardParaLigaArcade(5));
-        ReportScore(recordTM, GameManager.instance.IdBoardParaLigaArcade(6));
-        ReportScore(recordBella, GameManager.instance.IdBoardParaModoHistoria());
+        ReportScore(recordLiga4, GameManager.instance.IdBoardParaLigaArcade(4));
+        ReportScore(recordLiga5, GameManager.instance.IdBoardParaLigaArcade(5));
+        ReportScore(recordLiga6, GameManager.instance.IdBoardParaLigaArcade(6));
+        ReportScore(xp, GameManager.instance.IdBoardParaModoHistoria());
     }
     public override void ArranqueGameCenter()
     {
@@ -181,8 +181,8 @@ public class GooglePlayManager : SocialBaseManager
             // reports the achievements for ranks 2, 3 and 4, each at 100%.
             for (int k = 2; k <= rango; k++)
             {
-                string IdLogroAcumularMonedas = GameManager.instance.IdLogroParaRango(k);
-                ReportProgress(IdLogroAcumularMonedas, 100);
+                string idLogro = GameManager.instance.IdLogroParaRango(k);
+                ReportProgress(idLogro, 100);
             }
         }
 
