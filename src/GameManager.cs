@@ -211,19 +211,19 @@ public class GameManager : MonoBehaviour {
 			{
 			
 			case 0:
-				if(totalPartidas >= kPosicionesPorDebajoQueIndicaServer)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerPrimeraVezPantallaRate)
 				{
 					paso = true;
 				}
 				break;
 			case 1:
-				if(totalPartidas >= 30)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerSegundaVezPantallaRate)
 				{
 					paso = true;
 				}
 				break;
 			case 2:
-				if(totalPartidas >= 60)
+				if(totalPartidas >= Environment.partidasJugadasParaPonerTerceraVezPantallaRate)
 				{
 					paso = true;
 				}
@@ -398,7 +398,7 @@ public class GameManager : MonoBehaviour {
 		case RangoJuego.RangoJuegoJedaiI:
 		case RangoJuego.RangoJuegoJedaiII:
 		case RangoJuego.RangoJuegoJedaiIII:
-			rango = kPosicionesPorDebajoQueIndicaServer;
+			rango = 10;
 			break;
 		case RangoJuego.RangoJuegoSenseiI:
 		case RangoJuego.RangoJuegoSenseiII:
@@ -651,7 +651,7 @@ public class GameManager : MonoBehaviour {
 	public void HeVistoVideoParaPistas()
 	{
 		int pistasActuales = DimePistasQueTengo ();
-		pistasActuales += 3;
+		pistasActuales += Environment.pistasPorVideo;
 		instance.pistasQueTengo = pistasActuales;
 		PlayerPrefs.SetInt (keyPistas, pistasActuales);
 		GameScene.instance.ActualizarNumeroDePistas ();
@@ -683,8 +683,8 @@ public class GameManager : MonoBehaviour {
 		} 
 		else
 		{
-			PlayerPrefs.SetInt (keyPistas, kPosicionesPorDebajoQueIndicaServer);
-			pistasActuales = kPosicionesPorDebajoQueIndicaServer;
+			PlayerPrefs.SetInt (keyPistas, Environment.pistasQueDamosIniciales);
+			pistasActuales = Environment.pistasQueDamosIniciales;
 		}
 		return pistasActuales;
 	}
@@ -922,13 +922,13 @@ public class GameManager : MonoBehaviour {
 		{
 			return EstadoNivel.EstadoNivelPasadoSinPerfect;
 		}
-		EstadoNivel misterio = EstadoNivel.EstadoNivelNoPasado;
+		EstadoNivel estado = EstadoNivel.EstadoNivelNoPasado;
 		string keyValue = mundo + "-" + nivel;
 		if(PlayerPrefs.HasKey(keyValue))
 		{
-			misterio = (EstadoNivel)PlayerPrefs.GetInt(keyValue);
+			estado = (EstadoNivel)PlayerPrefs.GetInt(keyValue);
 		}
-		return misterio; 
+		return estado; 
 	}
 	#endregion
 
@@ -1287,7 +1287,7 @@ public class GameManager : MonoBehaviour {
 		{
 			idAnuncio = datos ["anuncios"] [0] ["id_anuncio"].Value;
 			textoAnuncio = datos ["anuncios"] [0] ["texto"].Value;
-			urlAnuncio = datos ["anuncios"] [0] ["url"].Value.ToString();
+			urlAnuncio = datos ["anuncios"] [0] ["url"].Value;
 			if (PlayerPrefs.HasKey (keyIdAnuncio))
 			{
 				string idMio = PlayerPrefs.GetString (keyIdAnuncio);
@@ -1600,7 +1600,7 @@ public class GameManager : MonoBehaviour {
 				Debug.Log("*** exportando mundo:" + i);
 			}
 			Dictionary<int,JSONArray> diccionarioArrays = new Dictionary<int, JSONArray>();
-			for(int j = 0; j < kPosicionesPorDebajoQueIndicaServer; j++)
+			for(int j = 0; j < 10; j++)
 			{
 				diccionarioArrays.Add(j, new JSONArray());
 			}
@@ -1614,7 +1614,7 @@ public class GameManager : MonoBehaviour {
 				arrayDelNivel.Add (lvlActual);
 			}
 
-			for(int key = 0; key < kPosicionesPorDebajoQueIndicaServer; key++)
+			for(int key = 0; key < 10; key++)
 			{
 				if(diccionarioArrays.ContainsKey(key))
 				{
@@ -1772,8 +1772,8 @@ public class GameManager : MonoBehaviour {
 	{
 		JSONArray lista = new JSONArray ();
 
-		TextAsset maximosYMinimos = Resources.Load<TextAsset> ("puzzlesGenerados");
-		StringReader reader = new StringReader (maximosYMinimos.text);
+		TextAsset puzzlesGenerados = Resources.Load<TextAsset> ("puzzlesGenerados");
+		StringReader reader = new StringReader (puzzlesGenerados.text);
 		string line;
 
 		JSONClass unNivel = new JSONClass ();
