@@ -623,7 +623,7 @@ void Start (){
 	}
 }
 // El bocata del gato se queda mientras habla; luego se esconde y devuelve los botones. Un toque lo
-// corta antes en cuanto CoEsperaParaDejarCancelarTutoArcade1 lo deja (Update en GameScene.2).
+// corta antes en cuanto CoEsperaParaDejarCancelarTutoArcade1 lo deja (Update en GameScene.UpdateYGravedad).
 IEnumerator CoEsperarGatoTutoArcade1 (){
 	GameManager.instance.MarcarTutorialArcadeMostrado ();
 	yield return new WaitForSeconds (8f);
