@@ -473,7 +473,7 @@ public partial class GameScene : MonoBehaviour {
           int iX = UnityEngine.Random.Range((int)(posicionReferenciaMinX.x*100f), (int)(posicionReferenciaMaxX.x*100f));
 
           // The leaf appears one row height above the top row.
-          Vector3 posicionInicioHoja = new Vector3(iX/100f, posicionReferenciaMinX.y + 1.0806515f, posicionReferenciaMinX.z);
+          Vector3 posicionInicioHoja = new Vector3(iX/100f, posicionReferenciaMinX.y + GeneradorTablero.casillaOffsetV, posicionReferenciaMinX.z);
           Instantiate(Resources.Load("Prefabs/Hoja"), posicionInicioHoja, new Quaternion(0f,0f,0f,0f));
         }
       }
@@ -583,11 +583,11 @@ public partial class GameScene : MonoBehaviour {
 
       // Each step falls one row of 1.0806515 units. Tramo -1 goes from y 0 to -1.0806515, and
       // tramo 0 goes from -1.0806515 to -2.161303.
-      float pInicioY = (tramoCaidaPiezaActual+1) * -1.0806515f;
-      float pDestinoY = (tramoCaidaPiezaActual+2) * -1.0806515f;
+      float pInicioY = (tramoCaidaPiezaActual+1) * -GeneradorTablero.casillaOffsetV;
+      float pDestinoY = (tramoCaidaPiezaActual+2) * -GeneradorTablero.casillaOffsetV;
       // The 1-based column times 0.86205 gives x; column 3 gives 2.58615. Since x and z do not
       // change, distanciaCaida is always one row height.
-      float pX_colum = (columnaCaidaActual) * 0.86205f;
+      float pX_colum = (columnaCaidaActual) * GeneradorTablero.casillaOffsetH;
 
       pInicioCaidaPieza = new Vector3(pX_colum, pInicioY, 2);
       pDestinoCaidaPieza = new Vector3(pX_colum, pDestinoY, 2);

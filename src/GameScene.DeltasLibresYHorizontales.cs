@@ -138,7 +138,7 @@ public partial class GameScene : MonoBehaviour {
             if (libertadesMovimiento [c] <= 0) {
                 continue;
             }
-            float distanciaParaCasillaVecina = libertadesMovimiento [c] * 0.86205f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [c] * GeneradorTablero.casillaOffsetH;
 
             float px = posicionesIniciales [c].x;
             float deltaPretendido = deltaObjetivoX;
@@ -234,7 +234,7 @@ public partial class GameScene : MonoBehaviour {
             }
             // The cap is negative because leftward travel lowers x; one cell is still 0.86205
             // units.
-            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * -0.86205f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * -GeneradorTablero.casillaOffsetH;
 
             float px = posicionesIniciales [c].x;
             float deltaPretendido = deltaObjetivoX;
@@ -321,7 +321,7 @@ public partial class GameScene : MonoBehaviour {
             }
             // Vertical cells are 1.0806515 units apart; going down lowers y, so the cap is
             // negative.
-            float distanciaParaCasillaVecina = libertadesMovimiento [c] * -1.0806515f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [c] * -GeneradorTablero.casillaOffsetV;
 
             float py = posicionesIniciales [c].y;
             float deltaPretendido = deltaObjetivoY;
@@ -404,7 +404,7 @@ public partial class GameScene : MonoBehaviour {
                 continue;
             }
             // Going up, slot c matches logical slot 5 - c, as in the leftward case.
-            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * 1.0806515f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * GeneradorTablero.casillaOffsetV;
 
             float py = posicionesIniciales [c].y;
             float deltaPretendido = deltaObjetivoY;
@@ -511,7 +511,7 @@ public partial class GameScene : MonoBehaviour {
 
             // The progress through one cell is kept in 0..1; for example a delta of 0.431 gives
             // 0.5, and a leftward drag gives 0.
-            float rDeltaPretendido = deltaObjetivoX / 0.86205f;
+            float rDeltaPretendido = deltaObjetivoX / GeneradorTablero.casillaOffsetH;
             rDeltaPretendido = Mathf.Max (rDeltaPretendido, 0);
             rDeltaPretendido = Mathf.Min (rDeltaPretendido, 1);
             if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.comer) {
@@ -559,7 +559,7 @@ public partial class GameScene : MonoBehaviour {
             // Only pieces that really change cell get a full cell of bounce; squashed or merged
             // pieces go back to their start.
             if ((futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.comer)) {
-                delatRebote = 0.86205f;
+                delatRebote = GeneradorTablero.casillaOffsetH;
             }
 
             float desplazamiento = px2 - px;
@@ -575,7 +575,7 @@ public partial class GameScene : MonoBehaviour {
 
             // Once the drag goes past a whole cell and the move changes something, the movement
             // ends and the loop stops.
-            if (deltaObjetivoX > 0.86205f && futuroActual.algunCambio) {
+            if (deltaObjetivoX > GeneradorTablero.casillaOffsetH && futuroActual.algunCambio) {
                 estadoPartidaActual = EstadoPartida.EstadoPartidaFinMovimiento;
                 break;
             }
@@ -701,7 +701,7 @@ public partial class GameScene : MonoBehaviour {
             float px2 = px + deltaPretendido;
 
             // Going left the delta is negated, so progress stays in 0..1 as it does going right.
-            float rDeltaPretendido = -deltaObjetivoX / 0.86205f;
+            float rDeltaPretendido = -deltaObjetivoX / GeneradorTablero.casillaOffsetH;
             rDeltaPretendido = Mathf.Max (rDeltaPretendido, 0);
             rDeltaPretendido = Mathf.Min (rDeltaPretendido, 1);
 
@@ -744,7 +744,7 @@ public partial class GameScene : MonoBehaviour {
 
             float delatRebote = 0;
             if ((futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.comer)) {
-                delatRebote = -0.86205f;
+                delatRebote = -GeneradorTablero.casillaOffsetH;
             }
 
             float desplazamiento = px2 - px;
@@ -769,7 +769,7 @@ public partial class GameScene : MonoBehaviour {
 
                 break;
             }
-            if (deltaObjetivoX < -0.86205f && futuroActual.algunCambio) {
+            if (deltaObjetivoX < -GeneradorTablero.casillaOffsetH && futuroActual.algunCambio) {
                 estadoPartidaActual = EstadoPartida.EstadoPartidaFinMovimiento;
                 break;
             }

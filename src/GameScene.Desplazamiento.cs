@@ -192,11 +192,11 @@ public partial class GameScene : MonoBehaviour {
 				// A free slide snaps to whole cells: the drag distance divided by one cell's
 				// height (columns) or width (rows) gives cells advanced, e.g. a drag of 2.7 cells
 				// of height gives 2.7.
-				iAvanceEnCasillas = Mathf.Abs(deltaObjetivoY/1.0806515f);
-				deltaPosicionImanSiAvanzamos = 1.0806515f;
+				iAvanceEnCasillas = Mathf.Abs(deltaObjetivoY/GeneradorTablero.casillaOffsetV);
+				deltaPosicionImanSiAvanzamos = GeneradorTablero.casillaOffsetV;
 			}else{
-				iAvanceEnCasillas = Mathf.Abs(deltaObjetivoX/0.86205f);
-				deltaPosicionImanSiAvanzamos = 0.86205f;
+				iAvanceEnCasillas = Mathf.Abs(deltaObjetivoX/GeneradorTablero.casillaOffsetH);
+				deltaPosicionImanSiAvanzamos = GeneradorTablero.casillaOffsetH;
 			}
 			bool noSeAplicaPorEstarEnGravedad = true;
 			// With gravity on, an upward free slide never commits; the pieces always return to

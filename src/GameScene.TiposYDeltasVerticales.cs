@@ -260,7 +260,7 @@ public partial class GameScene : MonoBehaviour
 			float yDespuesDelTickSinIMan = yAntesDelTick + deltaObjetivoY;
 
 			//Vamos a aplicar animaciones de chafar y comer por el medio
-			float lerpAnimacion = -deltaObjetivoY/1.0806515f;
+			float lerpAnimacion = -deltaObjetivoY/GeneradorTablero.casillaOffsetV;
 			lerpAnimacion = Mathf.Max(lerpAnimacion,0);
 			lerpAnimacion = Mathf.Min(lerpAnimacion,1);
 			if (futuroActual.tiposMovimiento[j] == FuturoCasillas.TipoMovimiento.comer)
@@ -330,7 +330,7 @@ public partial class GameScene : MonoBehaviour
 				// Only tiles that travel a whole cell get a magnet target one full tick away.
 				// Other types keep a zero offset, so their snap target stays at the start
 				// position.
-				yDifIMan = -1.0806515f;
+				yDifIMan = -GeneradorTablero.casillaOffsetV;
 			}
 
 			float difConIman = yDespuesDelTickSinIMan - yAntesDelTick;
@@ -356,7 +356,7 @@ public partial class GameScene : MonoBehaviour
 
 			// The move ends only when the drag overshoots a full tick and the future actually
 			// changes something. With no change, the tiles keep following the drag.
-			if(deltaObjetivoY < -1.0806515f && futuroActual.algunCambio)
+			if(deltaObjetivoY < -GeneradorTablero.casillaOffsetV && futuroActual.algunCambio)
 			{
 				//aqui llegamos cuando el delta excede el final normal del tick
 				//nos vamos a estado EstadoPartidaFinMovimiento
@@ -563,7 +563,7 @@ public partial class GameScene : MonoBehaviour
 			float yDespuesDelTickSinIMan = yAntesDelTick + deltaObjetivoY;
 
 			//Vamos a aplicar animaciones de chafar y comer por el medio
-			float lerpAnimacion = deltaObjetivoY/1.0806515f;
+			float lerpAnimacion = deltaObjetivoY/GeneradorTablero.casillaOffsetV;
 			lerpAnimacion = Mathf.Max(lerpAnimacion,0);
 			lerpAnimacion = Mathf.Min(lerpAnimacion,1);
 			if (futuroActual.tiposMovimiento[5-j] == FuturoCasillas.TipoMovimiento.comer)
@@ -622,7 +622,7 @@ public partial class GameScene : MonoBehaviour
 
 			if (futuroActual.tiposMovimiento [5 - j] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [5 - j] == FuturoCasillas.TipoMovimiento.comer) 
 			{
-				yDifIMan = 1.0806515f;
+				yDifIMan = GeneradorTablero.casillaOffsetV;
 			}
 
 			float difConIman = yDespuesDelTickSinIMan - yAntesDelTick;
@@ -642,7 +642,7 @@ public partial class GameScene : MonoBehaviour
 
 			}
 
-			if(deltaObjetivoY > 1.0806515f && futuroActual.algunCambio)
+			if(deltaObjetivoY > GeneradorTablero.casillaOffsetV && futuroActual.algunCambio)
 			{
 				//aqui llegamos cuando el delta excede el final normal del tick
 				//nos vamos a estado EstadoPartidaFinMovimiento

@@ -333,7 +333,7 @@ public partial class GameScene : MonoBehaviour
 			float distancia = Vector3.Distance(nuevaPieza.transform.position, ficha.transform.position);
 			// 1.0806515 is the cell pitch used throughout. A tile within one cell of the piece
 			// counts as touching it.
-			if (distancia <= 1.0806515f)
+			if (distancia <= GeneradorTablero.casillaOffsetV)
 			{
 				// Detenemos la pieza 
 				// Animar destrucción nuevaPieza
@@ -416,7 +416,7 @@ public partial class GameScene : MonoBehaviour
 			float distancia = Vector3.Distance(posicionDetencionVirtual, ficha.transform.position);
 			// This uses a tighter threshold than the vertical check. It measures from the virtual
 			// stop point in the moved row, not from the piece itself.
-			if (distancia <= 0.86205f)
+			if (distancia <= GeneradorTablero.casillaOffsetH)
 			{
 				// Detenemos la pieza 
 				// Animar destrucción nuevaPieza
@@ -473,7 +473,7 @@ public partial class GameScene : MonoBehaviour
 			}
 
 			float distancia = Vector3.Distance(nuevaPieza.transform.position, ficha.transform.position);
-			if (distancia <= 1.0806515f)
+			if (distancia <= GeneradorTablero.casillaOffsetV)
 			{
 				hayCheck = true;
 
@@ -524,7 +524,7 @@ public partial class GameScene : MonoBehaviour
 		misFichas[rowEnQuePondremos, ultimaColumna].DefinirTipo(fichaConvertida.miTipoCasilla);
 		Vector3 posicionParaCortar = new Vector3(
 			posicionPrimeroDesdeArriba.x, 
-			posicionPrimeroDesdeArriba.y + 1.0806515f, posicionPrimeroDesdeArriba.z);
+			posicionPrimeroDesdeArriba.y + GeneradorTablero.casillaOffsetV, posicionPrimeroDesdeArriba.z);
 
 		if (forzarConectar)
 		{
@@ -1103,10 +1103,10 @@ public partial class GameScene : MonoBehaviour
 				nuevoLerpParaEstaFicha.fila = row;
 				// The fall distance is the number of empty cells times the cell pitch. Two empty
 				// cells give 2 * 1.0806515 = 2.161303 world units.
-				nuevoLerpParaEstaFicha.distancia = casillasAbajoVacias * 1.0806515f;
+				nuevoLerpParaEstaFicha.distancia = casillasAbajoVacias * GeneradorTablero.casillaOffsetV;
 
 				float yOrigenReal = GeneradorTablero.instance.posicionesFichasBienCentraditas[row, col].y;
-				float yFinalReal = yOrigenReal - casillasAbajoVacias * 1.0806515f;
+				float yFinalReal = yOrigenReal - casillasAbajoVacias * GeneradorTablero.casillaOffsetV;
 
 				float xBien = GeneradorTablero.instance.posicionesFichasBienCentraditas[row, col].x;
 				nuevoLerpParaEstaFicha.pInicioCaida = new Vector3(xBien, yOrigenReal, 2f);
