@@ -425,7 +425,6 @@ public partial class GameScene : MonoBehaviour {
   }
 
   private bool DedoGanadorSoltado() {
-    Touch[] toques = Input.touches;
     for (int i=0; i<Input.touchCount; i++) {
       Touch toque = Input.GetTouch(i);
       if ((toque.phase == TouchPhase.Canceled || toque.phase == TouchPhase.Ended)) {
@@ -440,7 +439,6 @@ public partial class GameScene : MonoBehaviour {
   }
 
   private Vector3 DamePosicionDedoGanador() {
-    Touch[] toques = Input.touches;
     for (int i=0; i<Input.touchCount; i++) {
       Touch toque = Input.GetTouch(i);
       if (toque.fingerId == idDedoGanador) {

@@ -9,8 +9,6 @@ public partial class GameScene : MonoBehaviour {
         Debug.Log ("****** BACK INSTANT!");
         // Undo needs two entries: the last one is dropped and the one before it is restored, so
         // with fewer than two entries this fails.
-        Historialete efinal = historial[historial.Count - 1];
-
         Historialete eanterior = historial[historial.Count - 2];
 
         string textoAnterior = eanterior.representacion;
@@ -133,7 +131,6 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [c] <= 0) {
                 continue;
@@ -153,7 +150,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if (c == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [c];
                 }
             }
 
@@ -225,7 +221,6 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             // Going left, screen slot c matches logical slot 5 - c, because the freedoms are
             // stored in the order of travel.
@@ -249,7 +244,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if ((5 - c) == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [(5 - c)];
                 }
             }
 
@@ -314,7 +308,6 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [c] <= 0) {
                 continue;
@@ -334,7 +327,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if (c == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [c];
                 }
             }
 
@@ -398,7 +390,6 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [(5 - c)] <= 0) {
                 continue;
@@ -425,7 +416,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if ((5 - c) == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [(5 - c)];
                 }
             }
 

@@ -8,8 +8,6 @@ using UnityEngine.UI;
 public partial class GameScene : MonoBehaviour {
 	
 	private void DetectarMovimiento(){
-		Touch[] losToques = Input.touches;
-		
 		// A finger that touched down during a drag ended that drag and was kept aside. It is only
 		// taken into the finger list if the device still reports its id, because stale touches can
 		// linger.
@@ -121,7 +119,7 @@ public partial class GameScene : MonoBehaviour {
 					}
 					
 					// Antes de calcular nada voy a calcular los deltas...
-					Vector3 p1 = Camera.main.ScreenToWorldPoint((Vector3)toquecito.position);
+					Vector3 p1 = Camera.main.ScreenToWorldPoint(toquecito.position);
 					Vector3 p2 = Camera.main.ScreenToWorldPoint(elDedo.ultimaPosicion);
 					Vector3 delta = p1 - p2;
 					delta = new Vector3(delta.x*1.0f,delta.y*1.0f,delta.z*1.0f);
@@ -232,8 +230,6 @@ public partial class GameScene : MonoBehaviour {
 	}
 
 	private void SubestadoPlayPistaEfectosFinales(){
-		float factorVelocidadCaida = 1;
-		
 		// The future must be set before this runs, because both counts are read without a null
 		// check.
 		bool hayFusiones = this.futuroActual.fusiones.Count > 0;
@@ -726,7 +722,6 @@ public partial class GameScene : MonoBehaviour {
 		}
 		
 		// Si han añadido otro dedo... parada de movimiento
-		Touch[] losToques = Input.touches;
 		// Any other finger touching down ends the drag as a move that does not change the board.
 		// The new finger is kept so DetectarMovimiento can adopt it next frame.
 		for (var i = 0;i < Input.touchCount;i++) {
@@ -759,7 +754,7 @@ public partial class GameScene : MonoBehaviour {
 				}
 			}
 		}
-		Vector3 p1Con = Camera.main.ScreenToWorldPoint((Vector3)DamePosicionDedoGanador());
+		Vector3 p1Con = Camera.main.ScreenToWorldPoint(DamePosicionDedoGanador());
 		Vector3 p2Con = Camera.main.ScreenToWorldPoint(ultimaPosicionRaton);
 		Vector3 deltaCon = p1Con - p2Con;
 		deltaCon = new Vector3(deltaCon.x*1.0f,deltaCon.y*1.0f,deltaCon.z*1.0f);
@@ -788,7 +783,7 @@ public partial class GameScene : MonoBehaviour {
 		bool hanHabidoCoincidenciasUI = false;
 		GraphicRaycaster gr = this.canvasInGame.GetComponent<GraphicRaycaster>();
 		UnityEngine.EventSystems.PointerEventData data = new UnityEngine.EventSystems.PointerEventData(null);
-		data.position = (Vector2)dedito.ultimaPosicion;
+		data.position = dedito.ultimaPosicion;
 		List<UnityEngine.EventSystems.RaycastResult> results = new List<UnityEngine.EventSystems.RaycastResult>();
 		gr.Raycast(data,results);
 		foreach(UnityEngine.EventSystems.RaycastResult resultado in results){

@@ -947,7 +947,7 @@ public partial class GameScene : MonoBehaviour
 					float elapsedTime = (Time.time - lerpCheck.tiempoInicioCaida) * VelocidadCaidaFinMovimiento;
 					// The progress can pass 1. Vector3.Lerp clamps it, so a tile that is late for
 					// a frame still lands on its target.
-					float pctCayendo = (float)elapsedTime / (float)lerpCheck.distancia;
+					float pctCayendo = elapsedTime / lerpCheck.distancia;
 
 					Vector3 posicionActualCayendo = Vector3.Lerp(lerpCheck.pInicioCaida, 
 						lerpCheck.pDestinoCaida, pctCayendo);
