@@ -474,7 +474,7 @@ public partial class GameScene : MonoBehaviour {
 		
 		// A world has levels 1 to 9 and there are 24 worlds. For example, world 3 level 9 goes to
 		// world 4 level 1. After world 24 level 9 the end-of-game alert is shown.
-		if (GameManager.instance.nivelActual < 9)
+		if (GameManager.instance.nivelActual < GameManager.kNivelesPorMundo)
 		{
 			GameManager.instance.nivelActual++;
 			SceneManager.LoadScene ("Game");
@@ -761,7 +761,7 @@ public partial class GameScene : MonoBehaviour {
 		} else {
 			GameManager.instance.nivelActual++;
 			// Normal worlds wrap around within levels 1 to 9 and do not change the world.
-			if (GameManager.instance.nivelActual > 9)
+			if (GameManager.instance.nivelActual > GameManager.kNivelesPorMundo)
 			{
 				GameManager.instance.nivelActual = 1;
 			}
@@ -781,7 +781,7 @@ public partial class GameScene : MonoBehaviour {
 			GameManager.instance.nivelActual--;
 			if (GameManager.instance.nivelActual < 1)
 			{
-				GameManager.instance.nivelActual = 9;
+				GameManager.instance.nivelActual = GameManager.kNivelesPorMundo;
 			}
 		}
 		SceneManager.LoadScene ("Game");

@@ -541,7 +541,7 @@ public partial class GameScene : MonoBehaviour {
                 if (fusionActivada) {
                     // The scale runs from 1 at progress 0.4 toward 0.7 times the piece's own
                     // squash factor; only x is scaled, so the piece flattens along the row.
-                    float escalado = Mathf.Lerp (1, 0.7f * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
+                    float escalado = Mathf.Lerp (1, factorEscalaChafarX * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
                     ficha.transform.localScale = new Vector3 (escalado, 1, 1);
                 }
             }
@@ -727,7 +727,7 @@ public partial class GameScene : MonoBehaviour {
                 bool fusionActivada = rDeltaPretendido > 0.4f;
 
                 if (fusionActivada) {
-                    float escalado = Mathf.Lerp (1, 0.7f * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
+                    float escalado = Mathf.Lerp (1, factorEscalaChafarX * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
                     ficha.transform.localScale = new Vector3 (escalado, 1, 1);
                 }
             }

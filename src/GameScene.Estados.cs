@@ -131,7 +131,7 @@ public partial class GameScene : MonoBehaviour {
 					
 					// Moves under 0.1 world units on both axes are ignored. The finger keeps its
 					// stored last position, so small steps add up until one passes the threshold.
-					if(absDeltaX < 0.1f && absDeltaY < 0.1f){
+					if(absDeltaX < kDeltaMinimo && absDeltaY < kDeltaMinimo){
 						// A veces el move no hace un incremento...
 						continue;
 					}
@@ -687,7 +687,7 @@ public partial class GameScene : MonoBehaviour {
 							this.tiempoInicioCuentaAtras = Time.time;
 						}
 						// Arcade adds one point per sum, once, when the last flip ends.
-						this.puntosArcade += this.futuroActual.sumas.Count * 1;
+						this.puntosArcade += this.futuroActual.sumas.Count * kPuntosPorSuma;
 						
 						this.textoScore.text = this.puntosArcade.ToString();
 					}

@@ -310,7 +310,7 @@ public partial class GameScene : MonoBehaviour
 				bool comenzarAEscalarFichas = lerpAnimacion > 0.4f;
 				if (comenzarAEscalarFichas) 
 				{
-					float maxChafar = 0.7f * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
+					float maxChafar = factorEscalaChafarY * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
 
 					// Mathf.Lerp clamps t, and t only reaches 0.6 at full progress, so the squash
 					// stops short of maxChafar. With a multiplier of 1, maxChafar is 0.7 and the y
@@ -490,7 +490,7 @@ public partial class GameScene : MonoBehaviour
 							// Worked example: mul = 1 gives 0.2 * 0.7 = 0.14. With one equal
 							// neighbour, delta = 0.14 + 2 * 0.14 = 0.42. Because t tops out at
 							// 0.6, the tile sinks at most 0.252.
-							float eldeltilla = 0.2f / mul * deltaParaLani;
+							float eldeltilla = deltaCompensarEscaladoChafarEnPuntoFusionV / mul * deltaParaLani;
 							float delta = eldeltilla + 2 * indiceFusion * eldeltilla;
 
 							float yTemporal = Mathf.Lerp (0, -delta, (lerpAnimacion - 0.4f));
@@ -608,7 +608,7 @@ public partial class GameScene : MonoBehaviour
 				bool comenzarAEscalarFichas = lerpAnimacion > 0.4f;
 				if (comenzarAEscalarFichas) 
 				{
-					float maxChafar = 0.7f * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
+					float maxChafar = factorEscalaChafarY * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
 
 					float yTemporalX = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
 					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, yTemporalX, 1f);
@@ -760,7 +760,7 @@ public partial class GameScene : MonoBehaviour
 								//tiene k estar multiplicado por que las casillas no mideb lo mismo
 								float deltaParaLani = 0.7f;
 								float mul = fichasActuales [j, futuro.columna].MiMultiplicadorEscalaChafar ();
-								float eldeltilla = 0.2f / mul * deltaParaLani;
+								float eldeltilla = deltaCompensarEscaladoChafarEnPuntoFusionV / mul * deltaParaLani;
 
 								float delta = eldeltilla + 2 * indiceFusion * eldeltilla;
 
