@@ -554,9 +554,9 @@ public partial class GameScene : MonoBehaviour {
 			ContarPiezasSobrantes(); // si no tienes puntos de bonus añadidos antes de contar piezas sobrantes añades los puntos de bonus
 			// Bonus points are added after the leftover pieces are counted, and the sum is both
 			// the arcade record and the ranking score.
-			int puntosAMostrarEnRankingMuelle = puntosArcade + PuntosDeBonusConseguidos();
+			int puntosAMostrarEnRanking = puntosArcade + PuntosDeBonusConseguidos();
 
-			heSuperadoMiRecord = GameManager.instance.FinPartidaArcade(puntosAMostrarEnRankingMuelle);
+			heSuperadoMiRecord = GameManager.instance.FinPartidaArcade(puntosAMostrarEnRanking);
 		}
 
 		// calculo la cantidad de animaciones a mostrar en pantalla de clear
@@ -650,19 +650,19 @@ public partial class GameScene : MonoBehaviour {
 			GameManager.instance.MiXP += puntosArcade + PuntosDeBonusConseguidos();
 		}
 
-		int puntosParaEnviarAlRankingEnel = 0;
+		int puntosParaEnviarAlRanking = 0;
 		// Story mode sends the total XP to the ranking, while arcade sends only this game's score.
 		if (GeneradorTablero.instance.miEscenaJuego == GeneradorTablero.EscenaJuego.EscenaJuegoHistoria) {
-			puntosParaEnviarAlRankingEnel = GameManager.instance.MiXP;
+			puntosParaEnviarAlRanking = GameManager.instance.MiXP;
 		}
 		else {
-			puntosParaEnviarAlRankingEnel = puntosArcade + PuntosDeBonusConseguidos();
+			puntosParaEnviarAlRanking = puntosArcade + PuntosDeBonusConseguidos();
 		}
 
 		// subimos a nuestro servidor al terminar cada nivel el resultado obtenido
 		GameManager.instance.datosRankingDisponibles = false;	
 		string nivelConMejorSolucionONull = NivelConMejorSolucionONull();
-		ServerManager.SharedInstance.EnviarResultado(GameManager.instance.MiIdUsuario(),GameManager.instance.ligaArcade.ToString(),GameManager.instance.MiNombreUsuario(),puntosParaEnviarAlRankingEnel.ToString(),nivelConMejorSolucionONull,idGlobalNivelActual,movimientos.ToString(),GameManager.instance.social.MiNick(),delegate(bool ok, string res) 
+		ServerManager.SharedInstance.EnviarResultado(GameManager.instance.MiIdUsuario(),GameManager.instance.ligaArcade.ToString(),GameManager.instance.MiNombreUsuario(),puntosParaEnviarAlRanking.ToString(),nivelConMejorSolucionONull,idGlobalNivelActual,movimientos.ToString(),GameManager.instance.social.MiNick(),delegate(bool ok, string res) 
 		{
 			if (ok) {
 				GameManager.instance.datosRankingDisponibles = true;

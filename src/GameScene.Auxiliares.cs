@@ -324,7 +324,7 @@ public partial class GameScene : MonoBehaviour {
   private void ActualizarHistorialSiEsNecesario() {
     
     bool tenemosQActualizarHistorial = true;
-    bool esPrimerMovimiento = false;
+    bool hayEstadoAnterior = false;
     string representacionActual = GeneradorTablero.instance.RepresentacionTablero();
 
     if (historial.Count > 0) {
@@ -336,7 +336,7 @@ public partial class GameScene : MonoBehaviour {
       tenemosQActualizarHistorial = !String.Equals(ultimaRepresentacion, representacionActual);
       // When this stays false, the board state is still stored, but no move is added to solucion
       // and the counter is not increased.
-      esPrimerMovimiento = true;
+      hayEstadoAnterior = true;
     }
 
     if (tenemosQActualizarHistorial) {
@@ -353,7 +353,7 @@ public partial class GameScene : MonoBehaviour {
       historial.Add(h);
 
       // y para modo JSON
-      if (esPrimerMovimiento) {
+      if (hayEstadoAnterior) {
         movimientoActual.CalcularDeltasFuturicos();
         movimientoActual.EliminarFuturicosAbsurdos();
         solucion.movimientos.Add(new Movimiento(movimientoActual));

@@ -176,8 +176,8 @@ public partial class GameScene : MonoBehaviour {
             // sum or the end; its count is passed so the board is advanced that many steps at
             // once.
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             // This flag is raised only around the board update and the save, and is lowered right
             // after, so nothing else sees it set.
@@ -189,7 +189,7 @@ public partial class GameScene : MonoBehaviour {
             }
             // The step is saved with the sub-future so undo can rebuild the free move from where
             // it ended, not from its first step.
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -265,8 +265,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             imanCambiaraTablero = true;
             ActualizarTableroConFuturoDejandoPiezasBien (movimientosDeMasAlValidarMovimiento);
@@ -275,7 +275,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [futuro.fila, c].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -350,8 +350,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
 
             imanCambiaraTablero = true;
@@ -361,7 +361,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [c, futuro.columna].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -438,8 +438,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             imanCambiaraTablero = true;
             ActualizarTableroConFuturoDejandoPiezasBien (movimientosDeMasAlValidarMovimiento);
@@ -448,7 +448,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [c, futuro.columna].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -591,12 +591,12 @@ public partial class GameScene : MonoBehaviour {
                     var tipoPieza = futuroActual.tiposMovimiento [c - 1];
                     esperarAplastamientoPorQueEstoyComiendoAlVacio = tipoPieza == FuturoCasillas.TipoMovimiento.comer;  
                 }
-                bool tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
-                bool elaplaste = rDeltaPretendido < 0.4f;
+                bool enTramoMedio = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
+                bool enPrimerTramo = rDeltaPretendido < 0.4f;
                 bool noHaAcabadoElAplaste = rDeltaPretendido > 0.4f;
 
 
-                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || elaplaste) {
+                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || enPrimerTramo) {
 
                     // contador counts this piece and every moving piece after it up to the first
                     // still one; each adds 0.13 of squash, so three pieces allow 0.39.
@@ -623,11 +623,11 @@ public partial class GameScene : MonoBehaviour {
                     } else {
                         fichas [futuro.fila, c].PonerSpriteBasicoSegunFicha ();
                     }
-                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY) {
+                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && enTramoMedio) {
                     // At progress 0.4 the term is 0 and at 0.6 it is -0.4, so the piece moves from
                     // +0.13 back to -0.27 while the eater goes into its spot.
-                    float rDeltaConTemazodeShakeEnRebote_menoscampana = (rDeltaPretendido * 1.9999999f - 0.79999995f) * -1f;
-                    px2 = posicionesIniciales [c].x + 0.13f + rDeltaConTemazodeShakeEnRebote_menoscampana;
+                    float desplazamientoEnTramoMedio = (rDeltaPretendido * 1.9999999f - 0.79999995f) * -1f;
+                    px2 = posicionesIniciales [c].x + 0.13f + desplazamientoEnTramoMedio;
                 } else {
                     px2 = fichas [futuro.fila, c].transform.position.x;
                 }
@@ -647,9 +647,9 @@ public partial class GameScene : MonoBehaviour {
                         }
                         float chafesSumadosAParteDeMi = 0.9f;
                         float mimultiplicador = fichas [futuro.fila, c].MiMultiplicadorEscalaChafar ();
-                        float algo = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
-                        float delt = algo + 2 * repetidores * algo;
-                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, delt, rDeltaPretendido - 0.4f);
+                        float pasoFusion = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
+                        float deltaFusion = pasoFusion + 2 * repetidores * pasoFusion;
+                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, deltaFusion, rDeltaPretendido - 0.4f);
                         px2 += deltaEscaladoFusionHacia0;
                     }
                 }
@@ -661,8 +661,8 @@ public partial class GameScene : MonoBehaviour {
             }
             // While small merges, of value below 3, are going on, plain moving pieces only slide
             // half a cell over the whole drag.
-            bool hayFusionesDeMenosDeTresAlanodemadre = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
-            if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTresAlanodemadre) {
+            bool hayFusionesDeMenosDeTres = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
+            if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTres) {
                 float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, 0.431025f, rDeltaPretendido);
                 px2 = px + deltaEscaladoFusionHacia0;
             }
@@ -773,12 +773,12 @@ public partial class GameScene : MonoBehaviour {
                     var tipoPieza = futuroActual.tiposMovimiento [4 - c];
                     esperarAplastamientoPorQueEstoyComiendoAlVacio = tipoPieza == FuturoCasillas.TipoMovimiento.comer;  
                 }
-                bool tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
-                bool elaplaste = rDeltaPretendido < 0.4f;
+                bool enTramoMedio = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
+                bool enPrimerTramo = rDeltaPretendido < 0.4f;
                 bool noHaAcabadoElAplaste = rDeltaPretendido > 0.4f;
 
 
-                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || elaplaste) {
+                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || enPrimerTramo) {
 
 
                     int contador = 1;
@@ -806,9 +806,9 @@ public partial class GameScene : MonoBehaviour {
                     } else {
                         fichas [futuro.fila, c].PonerSpriteBasicoSegunFicha ();
                     }
-                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY) {
-                    float rDeltaConTemazodeShakeEnRebote_menoscampana = rDeltaPretendido * 1.9999999f - 0.79999995f;
-                    px2 = posicionesIniciales [c].x - 0.13f + rDeltaConTemazodeShakeEnRebote_menoscampana;
+                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && enTramoMedio) {
+                    float desplazamientoEnTramoMedio = rDeltaPretendido * 1.9999999f - 0.79999995f;
+                    px2 = posicionesIniciales [c].x - 0.13f + desplazamientoEnTramoMedio;
                 } else {
                     px2 = fichas [futuro.fila, c].transform.position.x;
                 }
@@ -827,9 +827,9 @@ public partial class GameScene : MonoBehaviour {
                         }
                         float chafesSumadosAParteDeMi = 0.9f;
                         float mimultiplicador = fichas [futuro.fila, c].MiMultiplicadorEscalaChafar ();
-                        float algo = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
-                        float delt = algo + 2 * repetidores * algo;
-                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -delt, rDeltaPretendido - 0.4f);
+                        float pasoFusion = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
+                        float deltaFusion = pasoFusion + 2 * repetidores * pasoFusion;
+                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -deltaFusion, rDeltaPretendido - 0.4f);
                         px2 += deltaEscaladoFusionHacia0;
                     }
                 }
@@ -839,8 +839,8 @@ public partial class GameScene : MonoBehaviour {
             foreach (var fusion in futuro.fusiones) {
                 valorFusionMaximo = Mathf.Max (fusion.valorFusion, valorFusionMaximo);
             }
-            bool hayFusionesDeMenosDeTresAlanodemadre = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
-            if (futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTresAlanodemadre) {
+            bool hayFusionesDeMenosDeTres = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
+            if (futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTres) {
                 float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -0.431025f, rDeltaPretendido);
                 px2 = px + deltaEscaladoFusionHacia0;
             }

@@ -228,7 +228,7 @@ public partial class GameScene : MonoBehaviour {
 			}
 		}
 		if (ultimaColumna != -1){
-			bool tirkir = false;
+			bool sigueMoviendo = false;
 			for (int i = 0; i<6; i++){
 				if (imanCambiaraTablero){
 					bool salirseDelFor = false;
@@ -249,11 +249,11 @@ public partial class GameScene : MonoBehaviour {
 				// Motion still in progress on any piece keeps the move alive; only when every
 				// piece is within 0.001 of its target does the move finish.
 				if ((actual-objetivo).magnitude > 0.001f){
-					tirkir = true;
+					sigueMoviendo = true;
 				}
 				casillas[i, ultimaColumna].transform.position = Vector3.MoveTowards(actual, objetivo, velocidadIman*Time.deltaTime);
 			}
-			if (!tirkir){
+			if (!sigueMoviendo){
 				// A merge that will apply is not written to the board here; the update is left for
 				// a later step, but the move still reports as finished.
 				if (futuroActual.fusiones.Count > 0 && imanCambiaraTablero){
@@ -264,7 +264,7 @@ public partial class GameScene : MonoBehaviour {
 				return true;
 			}
 		}else{
-			bool tirkir = false;
+			bool sigueMoviendo = false;
 			for (int i = 0; i<6; i++){
 				if (imanCambiaraTablero){
 					bool salirseDelFor = false;
@@ -281,11 +281,11 @@ public partial class GameScene : MonoBehaviour {
 				Vector3 objetivo = imanCambiaraTablero ? posicionesImanSiAvanzamos[i] : posicionesImanSiVolvemos[i];
 				Vector3 actual = casillas[ultimaFila, i].transform.position;
 				if ((actual-objetivo).magnitude > 0.001f){
-					tirkir = true;
+					sigueMoviendo = true;
 				}
 				casillas[ultimaFila, i].transform.position = Vector3.MoveTowards(actual, objetivo, velocidadIman*Time.deltaTime);
 			}
-			if (!tirkir){
+			if (!sigueMoviendo){
 				if (futuroActual.fusiones.Count > 0 && imanCambiaraTablero){
 					//EsperoAMandarLaOrden
 				}else{

@@ -243,12 +243,12 @@ public partial class GameScene : MonoBehaviour {
 		}
 
 		// OK Vamos a mirar si es la última animación molona...
-		int filaSumas = 0;
+		int filaFusiones = 0;
 		// Fusions play first. When the last fusion is reached, either the sums take over or the
 		// hint move ends if there are none.
 		if(!this.turnoDeSumasEnAnimacionesMolonas){
 			foreach(FuturoCasillas.Fusion fusionActual in this.futuroActual.fusiones){
-				if(filaSumas == this.futuroActual.fusiones.Count - 1){
+				if(filaFusiones == this.futuroActual.fusiones.Count - 1){
 					if(hayComidas){
 						// Si hay comidas ellas siguen con el turno de las anims molonas
 						this.turnoDeSumasEnAnimacionesMolonas = true;
@@ -257,7 +257,7 @@ public partial class GameScene : MonoBehaviour {
 						this.AplicarGravedadSiHaceFaltaYTerminarMovimientoPista();
 					}
 				}
-				filaSumas ++;
+				filaFusiones ++;
 			}
 		}
 		if(!hayFusiones){
@@ -557,13 +557,13 @@ public partial class GameScene : MonoBehaviour {
 		}
 		
 		// Miramos si es la última animación molona...
-		int filaSumas = 0;
+		int filaFusiones = 0;
 		if(!this.turnoDeSumasEnAnimacionesMolonas){
 			foreach(FuturoCasillas.Fusion fusionActual in this.futuroActual.fusiones){
 				Ficha[] fichasFusionadas = this.futuroActual.DameFichasDeFusion(fusionActual);
 				// Indicamos fusiones...
-				if(!this.fusionesIndicadas[filaSumas]){
-					this.fusionesIndicadas[filaSumas] = true;
+				if(!this.fusionesIndicadas[filaFusiones]){
+					this.fusionesIndicadas[filaFusiones] = true;
 					
 					Vector3 centroFusion = this.CoordenadasCentroFusion(fichasFusionadas);
 					
@@ -632,7 +632,7 @@ public partial class GameScene : MonoBehaviour {
 					fichaEnFusion.transform.localScale = escaladoActualFichita;
 				}
 				// Vamos a considerar fin cuando la escala de la primera es 0...
-				if(filaSumas == this.futuroActual.fusiones.Count - 1 && Vector3.Distance(fichasFusionadas[0].transform.localScale, Vector3.zero) < 0.01){
+				if(filaFusiones == this.futuroActual.fusiones.Count - 1 && Vector3.Distance(fichasFusionadas[0].transform.localScale, Vector3.zero) < 0.01){
 					// Releer Tablero para dejar en posiciones correctas, sin confiarnos de los datos del tablero...
 					if(!this.heActualizadoTableroConFuturoDejandoPiezasBien){
 						this.heActualizadoTableroConFuturoDejandoPiezasBien = true;
@@ -645,7 +645,7 @@ public partial class GameScene : MonoBehaviour {
 						return;
 					}
 				}
-				filaSumas ++;
+				filaFusiones ++;
 			}
 		}
 		if(!hayFusiones){

@@ -315,8 +315,8 @@ public partial class GameScene : MonoBehaviour
 					// Mathf.Lerp clamps t, and t only reaches 0.6 at full progress, so the squash
 					// stops short of maxChafar. With a multiplier of 1, maxChafar is 0.7 and the y
 					// scale ends at 1 + 0.6 * (0.7 - 1) = 0.82.
-					float yTemporalX = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
-					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, yTemporalX, 1f);
+					float escalaY = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
+					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, escalaY, 1f);
 
 				} //end fusionandose
 
@@ -610,8 +610,8 @@ public partial class GameScene : MonoBehaviour
 				{
 					float maxChafar = factorEscalaChafarY * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
 
-					float yTemporalX = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
-					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, yTemporalX, 1f);
+					float escalaY = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
+					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, escalaY, 1f);
 
 				} //end fusionandose
 

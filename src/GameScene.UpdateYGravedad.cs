@@ -938,7 +938,7 @@ public partial class GameScene : MonoBehaviour
 		// Lerps que hacer! Loooop
 		if (tengoCurroGravedad)
 		{
-			bool fichasDiezHaCompletado = true;
+			bool todasHanLlegado = true;
 
 			foreach(ColumnaConLerps columnaCheck in columnasConLerpsGravedad)
 			{
@@ -959,13 +959,13 @@ public partial class GameScene : MonoBehaviour
 					// single slow column keeps the whole board in this state.
 					if (pctCayendo < 1f)
 					{
-						fichasDiezHaCompletado = false;
+						todasHanLlegado = false;
 					}
 				}
 			}
 
 			// ¿Hemos terminado?
-			if (fichasDiezHaCompletado)
+			if (todasHanLlegado)
 			{
 				// Fix lerp depanne... De tanto lerpear, "es posible" que no acaben exactamente donde toquen...
 
