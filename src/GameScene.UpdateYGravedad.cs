@@ -657,7 +657,7 @@ public partial class GameScene : MonoBehaviour
 
 		// tiempoFinCaidaPieza is never later than Time.time in this file, so this wait never
 		// triggers here.
-		if ((Time.time - tiempoFinCaidaPieza) < 0f)
+		if ((Time.time - tiempoFinCaidaPieza) < tiempoEntreCaidasDeFicha)
 		{
 			return;
 		}
@@ -752,17 +752,17 @@ public partial class GameScene : MonoBehaviour
 			{
 				tableroLleno = false;
 
-				GameObject nuevaPiezaIds = new GameObject();
-				nuevaPiezaIds.name = "fichaQueCae";
+				GameObject plantillaPieza = new GameObject();
+				plantillaPieza.name = "fichaQueCae";
 
-				SpriteRenderer nuevoSRId = nuevaPiezaIds.AddComponent<SpriteRenderer>();
-				nuevoSRId.sortingOrder = 2;
-				nuevoSRId.sprite = SpritesManager.instance.juegoBase["num" + numAzar];
+				SpriteRenderer rendererPlantilla = plantillaPieza.AddComponent<SpriteRenderer>();
+				rendererPlantilla.sortingOrder = 2;
+				rendererPlantilla.sprite = SpritesManager.instance.juegoBase["num" + numAzar];
 
 				// ------
 
-				nuevaPieza = (GameObject)Instantiate(nuevaPiezaIds, pInicioCaidaPieza, Quaternion.identity);
-				Destroy(nuevaPiezaIds);
+				nuevaPieza = (GameObject)Instantiate(plantillaPieza, pInicioCaidaPieza, Quaternion.identity);
+				Destroy(plantillaPieza);
 
 				// --------------------------------------------------
 
