@@ -333,7 +333,7 @@ public partial class GameScene : MonoBehaviour
 			float distancia = Vector3.Distance(nuevaPieza.transform.position, ficha.transform.position);
 			// 1.0806515 is the cell pitch used throughout. A tile within one cell of the piece
 			// counts as touching it.
-			if (distancia <= 1.0806515f)
+			if (distancia <= GeneradorTablero.casillaOffsetV)
 			{
 				// Detenemos la pieza 
 				// Animar destrucción nuevaPieza
@@ -416,7 +416,7 @@ public partial class GameScene : MonoBehaviour
 			float distancia = Vector3.Distance(posicionDetencionVirtual, ficha.transform.position);
 			// This uses a tighter threshold than the vertical check. It measures from the virtual
 			// stop point in the moved row, not from the piece itself.
-			if (distancia <= 0.86205f)
+			if (distancia <= GeneradorTablero.casillaOffsetH)
 			{
 				// Detenemos la pieza 
 				// Animar destrucción nuevaPieza
@@ -473,7 +473,7 @@ public partial class GameScene : MonoBehaviour
 			}
 
 			float distancia = Vector3.Distance(nuevaPieza.transform.position, ficha.transform.position);
-			if (distancia <= 1.0806515f)
+			if (distancia <= GeneradorTablero.casillaOffsetV)
 			{
 				hayCheck = true;
 
@@ -524,7 +524,7 @@ public partial class GameScene : MonoBehaviour
 		misFichas[rowEnQuePondremos, ultimaColumna].DefinirTipo(fichaConvertida.miTipoCasilla);
 		Vector3 posicionParaCortar = new Vector3(
 			posicionPrimeroDesdeArriba.x, 
-			posicionPrimeroDesdeArriba.y + 1.0806515f, posicionPrimeroDesdeArriba.z);
+			posicionPrimeroDesdeArriba.y + GeneradorTablero.casillaOffsetV, posicionPrimeroDesdeArriba.z);
 
 		if (forzarConectar)
 		{
@@ -657,7 +657,7 @@ public partial class GameScene : MonoBehaviour
 
 		// tiempoFinCaidaPieza is never later than Time.time in this file, so this wait never
 		// triggers here.
-		if ((Time.time - tiempoFinCaidaPieza) < 0f)
+		if ((Time.time - tiempoFinCaidaPieza) < tiempoEntreCaidasDeFicha)
 		{
 			return;
 		}
@@ -752,17 +752,17 @@ public partial class GameScene : MonoBehaviour
 			{
 				tableroLleno = false;
 
-				GameObject nuevaPiezaIds = new GameObject();
-				nuevaPiezaIds.name = "fichaQueCae";
+				GameObject plantillaPieza = new GameObject();
+				plantillaPieza.name = "fichaQueCae";
 
-				SpriteRenderer nuevoSRId = nuevaPiezaIds.AddComponent<SpriteRenderer>();
-				nuevoSRId.sortingOrder = 2;
-				nuevoSRId.sprite = SpritesManager.instance.juegoBase["num" + numAzar];
+				SpriteRenderer rendererPlantilla = plantillaPieza.AddComponent<SpriteRenderer>();
+				rendererPlantilla.sortingOrder = 2;
+				rendererPlantilla.sprite = SpritesManager.instance.juegoBase["num" + numAzar];
 
 				// ------
 
-				nuevaPieza = (GameObject)Instantiate(nuevaPiezaIds, pInicioCaidaPieza, Quaternion.identity);
-				Destroy(nuevaPiezaIds);
+				nuevaPieza = (GameObject)Instantiate(plantillaPieza, pInicioCaidaPieza, Quaternion.identity);
+				Destroy(plantillaPieza);
 
 				// --------------------------------------------------
 
@@ -938,7 +938,7 @@ public partial class GameScene : MonoBehaviour
 		// Lerps que hacer! Loooop
 		if (tengoCurroGravedad)
 		{
-			bool fichasDiezHaCompletado = true;
+			bool todasHanLlegado = true;
 
 			foreach(ColumnaConLerps columnaCheck in columnasConLerpsGravedad)
 			{
@@ -947,7 +947,7 @@ public partial class GameScene : MonoBehaviour
 					float elapsedTime = (Time.time - lerpCheck.tiempoInicioCaida) * VelocidadCaidaFinMovimiento;
 					// The progress can pass 1. Vector3.Lerp clamps it, so a tile that is late for
 					// a frame still lands on its target.
-					float pctCayendo = (float)elapsedTime / (float)lerpCheck.distancia;
+					float pctCayendo = elapsedTime / lerpCheck.distancia;
 
 					Vector3 posicionActualCayendo = Vector3.Lerp(lerpCheck.pInicioCaida, 
 						lerpCheck.pDestinoCaida, pctCayendo);
@@ -959,13 +959,13 @@ public partial class GameScene : MonoBehaviour
 					// single slow column keeps the whole board in this state.
 					if (pctCayendo < 1f)
 					{
-						fichasDiezHaCompletado = false;
+						todasHanLlegado = false;
 					}
 				}
 			}
 
 			// ¿Hemos terminado?
-			if (fichasDiezHaCompletado)
+			if (todasHanLlegado)
 			{
 				// Fix lerp depanne... De tanto lerpear, "es posible" que no acaben exactamente donde toquen...
 
@@ -1103,10 +1103,10 @@ public partial class GameScene : MonoBehaviour
 				nuevoLerpParaEstaFicha.fila = row;
 				// The fall distance is the number of empty cells times the cell pitch. Two empty
 				// cells give 2 * 1.0806515 = 2.161303 world units.
-				nuevoLerpParaEstaFicha.distancia = casillasAbajoVacias * 1.0806515f;
+				nuevoLerpParaEstaFicha.distancia = casillasAbajoVacias * GeneradorTablero.casillaOffsetV;
 
 				float yOrigenReal = GeneradorTablero.instance.posicionesFichasBienCentraditas[row, col].y;
-				float yFinalReal = yOrigenReal - casillasAbajoVacias * 1.0806515f;
+				float yFinalReal = yOrigenReal - casillasAbajoVacias * GeneradorTablero.casillaOffsetV;
 
 				float xBien = GeneradorTablero.instance.posicionesFichasBienCentraditas[row, col].x;
 				nuevoLerpParaEstaFicha.pInicioCaida = new Vector3(xBien, yOrigenReal, 2f);

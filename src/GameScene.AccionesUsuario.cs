@@ -474,7 +474,7 @@ public partial class GameScene : MonoBehaviour {
 		
 		// A world has levels 1 to 9 and there are 24 worlds. For example, world 3 level 9 goes to
 		// world 4 level 1. After world 24 level 9 the end-of-game alert is shown.
-		if (GameManager.instance.nivelActual < 9)
+		if (GameManager.instance.nivelActual < GameManager.kNivelesPorMundo)
 		{
 			GameManager.instance.nivelActual++;
 			SceneManager.LoadScene ("Game");
@@ -554,9 +554,9 @@ public partial class GameScene : MonoBehaviour {
 			ContarPiezasSobrantes(); // si no tienes puntos de bonus añadidos antes de contar piezas sobrantes añades los puntos de bonus
 			// Bonus points are added after the leftover pieces are counted, and the sum is both
 			// the arcade record and the ranking score.
-			int puntosAMostrarEnRankingMuelle = puntosArcade + PuntosDeBonusConseguidos();
+			int puntosAMostrarEnRanking = puntosArcade + PuntosDeBonusConseguidos();
 
-			heSuperadoMiRecord = GameManager.instance.FinPartidaArcade(puntosAMostrarEnRankingMuelle);
+			heSuperadoMiRecord = GameManager.instance.FinPartidaArcade(puntosAMostrarEnRanking);
 		}
 
 		// calculo la cantidad de animaciones a mostrar en pantalla de clear
@@ -650,19 +650,19 @@ public partial class GameScene : MonoBehaviour {
 			GameManager.instance.MiXP += puntosArcade + PuntosDeBonusConseguidos();
 		}
 
-		int puntosParaEnviarAlRankingEnel = 0;
+		int puntosParaEnviarAlRanking = 0;
 		// Story mode sends the total XP to the ranking, while arcade sends only this game's score.
 		if (GeneradorTablero.instance.miEscenaJuego == GeneradorTablero.EscenaJuego.EscenaJuegoHistoria) {
-			puntosParaEnviarAlRankingEnel = GameManager.instance.MiXP;
+			puntosParaEnviarAlRanking = GameManager.instance.MiXP;
 		}
 		else {
-			puntosParaEnviarAlRankingEnel = puntosArcade + PuntosDeBonusConseguidos();
+			puntosParaEnviarAlRanking = puntosArcade + PuntosDeBonusConseguidos();
 		}
 
 		// subimos a nuestro servidor al terminar cada nivel el resultado obtenido
 		GameManager.instance.datosRankingDisponibles = false;	
 		string nivelConMejorSolucionONull = NivelConMejorSolucionONull();
-		ServerManager.SharedInstance.EnviarResultado(GameManager.instance.MiIdUsuario(),GameManager.instance.ligaArcade.ToString(),GameManager.instance.MiNombreUsuario(),puntosParaEnviarAlRankingEnel.ToString(),nivelConMejorSolucionONull,idGlobalNivelActual,movimientos.ToString(),GameManager.instance.social.MiNick(),delegate(bool ok, string res) 
+		ServerManager.SharedInstance.EnviarResultado(GameManager.instance.MiIdUsuario(),GameManager.instance.ligaArcade.ToString(),GameManager.instance.MiNombreUsuario(),puntosParaEnviarAlRanking.ToString(),nivelConMejorSolucionONull,idGlobalNivelActual,movimientos.ToString(),GameManager.instance.social.MiNick(),delegate(bool ok, string res) 
 		{
 			if (ok) {
 				GameManager.instance.datosRankingDisponibles = true;
@@ -761,7 +761,7 @@ public partial class GameScene : MonoBehaviour {
 		} else {
 			GameManager.instance.nivelActual++;
 			// Normal worlds wrap around within levels 1 to 9 and do not change the world.
-			if (GameManager.instance.nivelActual > 9)
+			if (GameManager.instance.nivelActual > GameManager.kNivelesPorMundo)
 			{
 				GameManager.instance.nivelActual = 1;
 			}
@@ -781,7 +781,7 @@ public partial class GameScene : MonoBehaviour {
 			GameManager.instance.nivelActual--;
 			if (GameManager.instance.nivelActual < 1)
 			{
-				GameManager.instance.nivelActual = 9;
+				GameManager.instance.nivelActual = GameManager.kNivelesPorMundo;
 			}
 		}
 		SceneManager.LoadScene ("Game");

@@ -260,7 +260,7 @@ public partial class GameScene : MonoBehaviour
 			float yDespuesDelTickSinIMan = yAntesDelTick + deltaObjetivoY;
 
 			//Vamos a aplicar animaciones de chafar y comer por el medio
-			float lerpAnimacion = -deltaObjetivoY/1.0806515f;
+			float lerpAnimacion = -deltaObjetivoY/GeneradorTablero.casillaOffsetV;
 			lerpAnimacion = Mathf.Max(lerpAnimacion,0);
 			lerpAnimacion = Mathf.Min(lerpAnimacion,1);
 			if (futuroActual.tiposMovimiento[j] == FuturoCasillas.TipoMovimiento.comer)
@@ -310,13 +310,13 @@ public partial class GameScene : MonoBehaviour
 				bool comenzarAEscalarFichas = lerpAnimacion > 0.4f;
 				if (comenzarAEscalarFichas) 
 				{
-					float maxChafar = 0.7f * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
+					float maxChafar = factorEscalaChafarY * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
 
 					// Mathf.Lerp clamps t, and t only reaches 0.6 at full progress, so the squash
 					// stops short of maxChafar. With a multiplier of 1, maxChafar is 0.7 and the y
 					// scale ends at 1 + 0.6 * (0.7 - 1) = 0.82.
-					float yTemporalX = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
-					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, yTemporalX, 1f);
+					float escalaY = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
+					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, escalaY, 1f);
 
 				} //end fusionandose
 
@@ -330,7 +330,7 @@ public partial class GameScene : MonoBehaviour
 				// Only tiles that travel a whole cell get a magnet target one full tick away.
 				// Other types keep a zero offset, so their snap target stays at the start
 				// position.
-				yDifIMan = -1.0806515f;
+				yDifIMan = -GeneradorTablero.casillaOffsetV;
 			}
 
 			float difConIman = yDespuesDelTickSinIMan - yAntesDelTick;
@@ -356,7 +356,7 @@ public partial class GameScene : MonoBehaviour
 
 			// The move ends only when the drag overshoots a full tick and the future actually
 			// changes something. With no change, the tiles keep following the drag.
-			if(deltaObjetivoY < -1.0806515f && futuroActual.algunCambio)
+			if(deltaObjetivoY < -GeneradorTablero.casillaOffsetV && futuroActual.algunCambio)
 			{
 				//aqui llegamos cuando el delta excede el final normal del tick
 				//nos vamos a estado EstadoPartidaFinMovimiento
@@ -490,7 +490,7 @@ public partial class GameScene : MonoBehaviour
 							// Worked example: mul = 1 gives 0.2 * 0.7 = 0.14. With one equal
 							// neighbour, delta = 0.14 + 2 * 0.14 = 0.42. Because t tops out at
 							// 0.6, the tile sinks at most 0.252.
-							float eldeltilla = 0.2f / mul * deltaParaLani;
+							float eldeltilla = deltaCompensarEscaladoChafarEnPuntoFusionV / mul * deltaParaLani;
 							float delta = eldeltilla + 2 * indiceFusion * eldeltilla;
 
 							float yTemporal = Mathf.Lerp (0, -delta, (lerpAnimacion - 0.4f));
@@ -563,7 +563,7 @@ public partial class GameScene : MonoBehaviour
 			float yDespuesDelTickSinIMan = yAntesDelTick + deltaObjetivoY;
 
 			//Vamos a aplicar animaciones de chafar y comer por el medio
-			float lerpAnimacion = deltaObjetivoY/1.0806515f;
+			float lerpAnimacion = deltaObjetivoY/GeneradorTablero.casillaOffsetV;
 			lerpAnimacion = Mathf.Max(lerpAnimacion,0);
 			lerpAnimacion = Mathf.Min(lerpAnimacion,1);
 			if (futuroActual.tiposMovimiento[5-j] == FuturoCasillas.TipoMovimiento.comer)
@@ -608,10 +608,10 @@ public partial class GameScene : MonoBehaviour
 				bool comenzarAEscalarFichas = lerpAnimacion > 0.4f;
 				if (comenzarAEscalarFichas) 
 				{
-					float maxChafar = 0.7f * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
+					float maxChafar = factorEscalaChafarY * fichaSinMulStatico.MiMultiplicadorEscalaChafar ();
 
-					float yTemporalX = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
-					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, yTemporalX, 1f);
+					float escalaY = Mathf.Lerp(1f, maxChafar, (lerpAnimacion - 0.4f));
+					fichasActuales [j, futuro.columna].transform.localScale = new Vector3 (1f, escalaY, 1f);
 
 				} //end fusionandose
 
@@ -622,7 +622,7 @@ public partial class GameScene : MonoBehaviour
 
 			if (futuroActual.tiposMovimiento [5 - j] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [5 - j] == FuturoCasillas.TipoMovimiento.comer) 
 			{
-				yDifIMan = 1.0806515f;
+				yDifIMan = GeneradorTablero.casillaOffsetV;
 			}
 
 			float difConIman = yDespuesDelTickSinIMan - yAntesDelTick;
@@ -642,7 +642,7 @@ public partial class GameScene : MonoBehaviour
 
 			}
 
-			if(deltaObjetivoY > 1.0806515f && futuroActual.algunCambio)
+			if(deltaObjetivoY > GeneradorTablero.casillaOffsetV && futuroActual.algunCambio)
 			{
 				//aqui llegamos cuando el delta excede el final normal del tick
 				//nos vamos a estado EstadoPartidaFinMovimiento
@@ -760,7 +760,7 @@ public partial class GameScene : MonoBehaviour
 								//tiene k estar multiplicado por que las casillas no mideb lo mismo
 								float deltaParaLani = 0.7f;
 								float mul = fichasActuales [j, futuro.columna].MiMultiplicadorEscalaChafar ();
-								float eldeltilla = 0.2f / mul * deltaParaLani;
+								float eldeltilla = deltaCompensarEscaladoChafarEnPuntoFusionV / mul * deltaParaLani;
 
 								float delta = eldeltilla + 2 * indiceFusion * eldeltilla;
 

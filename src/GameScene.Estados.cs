@@ -8,8 +8,6 @@ using UnityEngine.UI;
 public partial class GameScene : MonoBehaviour {
 	
 	private void DetectarMovimiento(){
-		Touch[] losToques = Input.touches;
-		
 		// A finger that touched down during a drag ended that drag and was kept aside. It is only
 		// taken into the finger list if the device still reports its id, because stale touches can
 		// linger.
@@ -121,7 +119,7 @@ public partial class GameScene : MonoBehaviour {
 					}
 					
 					// Antes de calcular nada voy a calcular los deltas...
-					Vector3 p1 = Camera.main.ScreenToWorldPoint((Vector3)toquecito.position);
+					Vector3 p1 = Camera.main.ScreenToWorldPoint(toquecito.position);
 					Vector3 p2 = Camera.main.ScreenToWorldPoint(elDedo.ultimaPosicion);
 					Vector3 delta = p1 - p2;
 					delta = new Vector3(delta.x*1.0f,delta.y*1.0f,delta.z*1.0f);
@@ -133,7 +131,7 @@ public partial class GameScene : MonoBehaviour {
 					
 					// Moves under 0.1 world units on both axes are ignored. The finger keeps its
 					// stored last position, so small steps add up until one passes the threshold.
-					if(absDeltaX < 0.1f && absDeltaY < 0.1f){
+					if(absDeltaX < kDeltaMinimo && absDeltaY < kDeltaMinimo){
 						// A veces el move no hace un incremento...
 						continue;
 					}
@@ -232,8 +230,6 @@ public partial class GameScene : MonoBehaviour {
 	}
 
 	private void SubestadoPlayPistaEfectosFinales(){
-		float factorVelocidadCaida = 1;
-		
 		// The future must be set before this runs, because both counts are read without a null
 		// check.
 		bool hayFusiones = this.futuroActual.fusiones.Count > 0;
@@ -247,12 +243,12 @@ public partial class GameScene : MonoBehaviour {
 		}
 
 		// OK Vamos a mirar si es la última animación molona...
-		int filaSumas = 0;
+		int filaFusiones = 0;
 		// Fusions play first. When the last fusion is reached, either the sums take over or the
 		// hint move ends if there are none.
 		if(!this.turnoDeSumasEnAnimacionesMolonas){
 			foreach(FuturoCasillas.Fusion fusionActual in this.futuroActual.fusiones){
-				if(filaSumas == this.futuroActual.fusiones.Count - 1){
+				if(filaFusiones == this.futuroActual.fusiones.Count - 1){
 					if(hayComidas){
 						// Si hay comidas ellas siguen con el turno de las anims molonas
 						this.turnoDeSumasEnAnimacionesMolonas = true;
@@ -261,7 +257,7 @@ public partial class GameScene : MonoBehaviour {
 						this.AplicarGravedadSiHaceFaltaYTerminarMovimientoPista();
 					}
 				}
-				filaSumas ++;
+				filaFusiones ++;
 			}
 		}
 		if(!hayFusiones){
@@ -561,13 +557,13 @@ public partial class GameScene : MonoBehaviour {
 		}
 		
 		// Miramos si es la última animación molona...
-		int filaSumas = 0;
+		int filaFusiones = 0;
 		if(!this.turnoDeSumasEnAnimacionesMolonas){
 			foreach(FuturoCasillas.Fusion fusionActual in this.futuroActual.fusiones){
 				Ficha[] fichasFusionadas = this.futuroActual.DameFichasDeFusion(fusionActual);
 				// Indicamos fusiones...
-				if(!this.fusionesIndicadas[filaSumas]){
-					this.fusionesIndicadas[filaSumas] = true;
+				if(!this.fusionesIndicadas[filaFusiones]){
+					this.fusionesIndicadas[filaFusiones] = true;
 					
 					Vector3 centroFusion = this.CoordenadasCentroFusion(fichasFusionadas);
 					
@@ -636,7 +632,7 @@ public partial class GameScene : MonoBehaviour {
 					fichaEnFusion.transform.localScale = escaladoActualFichita;
 				}
 				// Vamos a considerar fin cuando la escala de la primera es 0...
-				if(filaSumas == this.futuroActual.fusiones.Count - 1 && Vector3.Distance(fichasFusionadas[0].transform.localScale, Vector3.zero) < 0.01){
+				if(filaFusiones == this.futuroActual.fusiones.Count - 1 && Vector3.Distance(fichasFusionadas[0].transform.localScale, Vector3.zero) < 0.01){
 					// Releer Tablero para dejar en posiciones correctas, sin confiarnos de los datos del tablero...
 					if(!this.heActualizadoTableroConFuturoDejandoPiezasBien){
 						this.heActualizadoTableroConFuturoDejandoPiezasBien = true;
@@ -649,7 +645,7 @@ public partial class GameScene : MonoBehaviour {
 						return;
 					}
 				}
-				filaSumas ++;
+				filaFusiones ++;
 			}
 		}
 		if(!hayFusiones){
@@ -691,7 +687,7 @@ public partial class GameScene : MonoBehaviour {
 							this.tiempoInicioCuentaAtras = Time.time;
 						}
 						// Arcade adds one point per sum, once, when the last flip ends.
-						this.puntosArcade += this.futuroActual.sumas.Count * 1;
+						this.puntosArcade += this.futuroActual.sumas.Count * kPuntosPorSuma;
 						
 						this.textoScore.text = this.puntosArcade.ToString();
 					}
@@ -726,7 +722,6 @@ public partial class GameScene : MonoBehaviour {
 		}
 		
 		// Si han añadido otro dedo... parada de movimiento
-		Touch[] losToques = Input.touches;
 		// Any other finger touching down ends the drag as a move that does not change the board.
 		// The new finger is kept so DetectarMovimiento can adopt it next frame.
 		for (var i = 0;i < Input.touchCount;i++) {
@@ -759,7 +754,7 @@ public partial class GameScene : MonoBehaviour {
 				}
 			}
 		}
-		Vector3 p1Con = Camera.main.ScreenToWorldPoint((Vector3)DamePosicionDedoGanador());
+		Vector3 p1Con = Camera.main.ScreenToWorldPoint(DamePosicionDedoGanador());
 		Vector3 p2Con = Camera.main.ScreenToWorldPoint(ultimaPosicionRaton);
 		Vector3 deltaCon = p1Con - p2Con;
 		deltaCon = new Vector3(deltaCon.x*1.0f,deltaCon.y*1.0f,deltaCon.z*1.0f);
@@ -788,7 +783,7 @@ public partial class GameScene : MonoBehaviour {
 		bool hanHabidoCoincidenciasUI = false;
 		GraphicRaycaster gr = this.canvasInGame.GetComponent<GraphicRaycaster>();
 		UnityEngine.EventSystems.PointerEventData data = new UnityEngine.EventSystems.PointerEventData(null);
-		data.position = (Vector2)dedito.ultimaPosicion;
+		data.position = dedito.ultimaPosicion;
 		List<UnityEngine.EventSystems.RaycastResult> results = new List<UnityEngine.EventSystems.RaycastResult>();
 		gr.Raycast(data,results);
 		foreach(UnityEngine.EventSystems.RaycastResult resultado in results){

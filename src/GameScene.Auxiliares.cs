@@ -324,7 +324,7 @@ public partial class GameScene : MonoBehaviour {
   private void ActualizarHistorialSiEsNecesario() {
     
     bool tenemosQActualizarHistorial = true;
-    bool esPrimerMovimiento = false;
+    bool hayEstadoAnterior = false;
     string representacionActual = GeneradorTablero.instance.RepresentacionTablero();
 
     if (historial.Count > 0) {
@@ -336,7 +336,7 @@ public partial class GameScene : MonoBehaviour {
       tenemosQActualizarHistorial = !String.Equals(ultimaRepresentacion, representacionActual);
       // When this stays false, the board state is still stored, but no move is added to solucion
       // and the counter is not increased.
-      esPrimerMovimiento = true;
+      hayEstadoAnterior = true;
     }
 
     if (tenemosQActualizarHistorial) {
@@ -353,7 +353,7 @@ public partial class GameScene : MonoBehaviour {
       historial.Add(h);
 
       // y para modo JSON
-      if (esPrimerMovimiento) {
+      if (hayEstadoAnterior) {
         movimientoActual.CalcularDeltasFuturicos();
         movimientoActual.EliminarFuturicosAbsurdos();
         solucion.movimientos.Add(new Movimiento(movimientoActual));
@@ -425,7 +425,6 @@ public partial class GameScene : MonoBehaviour {
   }
 
   private bool DedoGanadorSoltado() {
-    Touch[] toques = Input.touches;
     for (int i=0; i<Input.touchCount; i++) {
       Touch toque = Input.GetTouch(i);
       if ((toque.phase == TouchPhase.Canceled || toque.phase == TouchPhase.Ended)) {
@@ -440,7 +439,6 @@ public partial class GameScene : MonoBehaviour {
   }
 
   private Vector3 DamePosicionDedoGanador() {
-    Touch[] toques = Input.touches;
     for (int i=0; i<Input.touchCount; i++) {
       Touch toque = Input.GetTouch(i);
       if (toque.fingerId == idDedoGanador) {
@@ -473,7 +471,7 @@ public partial class GameScene : MonoBehaviour {
           int iX = UnityEngine.Random.Range((int)(posicionReferenciaMinX.x*100f), (int)(posicionReferenciaMaxX.x*100f));
 
           // The leaf appears one row height above the top row.
-          Vector3 posicionInicioHoja = new Vector3(iX/100f, posicionReferenciaMinX.y + 1.0806515f, posicionReferenciaMinX.z);
+          Vector3 posicionInicioHoja = new Vector3(iX/100f, posicionReferenciaMinX.y + GeneradorTablero.casillaOffsetV, posicionReferenciaMinX.z);
           Instantiate(Resources.Load("Prefabs/Hoja"), posicionInicioHoja, new Quaternion(0f,0f,0f,0f));
         }
       }
@@ -583,11 +581,11 @@ public partial class GameScene : MonoBehaviour {
 
       // Each step falls one row of 1.0806515 units. Tramo -1 goes from y 0 to -1.0806515, and
       // tramo 0 goes from -1.0806515 to -2.161303.
-      float pInicioY = (tramoCaidaPiezaActual+1) * -1.0806515f;
-      float pDestinoY = (tramoCaidaPiezaActual+2) * -1.0806515f;
+      float pInicioY = (tramoCaidaPiezaActual+1) * -GeneradorTablero.casillaOffsetV;
+      float pDestinoY = (tramoCaidaPiezaActual+2) * -GeneradorTablero.casillaOffsetV;
       // The 1-based column times 0.86205 gives x; column 3 gives 2.58615. Since x and z do not
       // change, distanciaCaida is always one row height.
-      float pX_colum = (columnaCaidaActual) * 0.86205f;
+      float pX_colum = (columnaCaidaActual) * GeneradorTablero.casillaOffsetH;
 
       pInicioCaidaPieza = new Vector3(pX_colum, pInicioY, 2);
       pDestinoCaidaPieza = new Vector3(pX_colum, pDestinoY, 2);

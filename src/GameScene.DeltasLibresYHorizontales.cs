@@ -9,8 +9,6 @@ public partial class GameScene : MonoBehaviour {
         Debug.Log ("****** BACK INSTANT!");
         // Undo needs two entries: the last one is dropped and the one before it is restored, so
         // with fewer than two entries this fails.
-        Historialete efinal = historial[historial.Count - 1];
-
         Historialete eanterior = historial[historial.Count - 2];
 
         string textoAnterior = eanterior.representacion;
@@ -133,12 +131,11 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [c] <= 0) {
                 continue;
             }
-            float distanciaParaCasillaVecina = libertadesMovimiento [c] * 0.86205f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [c] * GeneradorTablero.casillaOffsetH;
 
             float px = posicionesIniciales [c].x;
             float deltaPretendido = deltaObjetivoX;
@@ -153,7 +150,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if (c == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [c];
                 }
             }
 
@@ -180,8 +176,8 @@ public partial class GameScene : MonoBehaviour {
             // sum or the end; its count is passed so the board is advanced that many steps at
             // once.
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             // This flag is raised only around the board update and the save, and is lowered right
             // after, so nothing else sees it set.
@@ -193,7 +189,7 @@ public partial class GameScene : MonoBehaviour {
             }
             // The step is saved with the sub-future so undo can rebuild the free move from where
             // it ended, not from its first step.
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -225,7 +221,6 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             // Going left, screen slot c matches logical slot 5 - c, because the freedoms are
             // stored in the order of travel.
@@ -234,7 +229,7 @@ public partial class GameScene : MonoBehaviour {
             }
             // The cap is negative because leftward travel lowers x; one cell is still 0.86205
             // units.
-            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * -0.86205f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * -GeneradorTablero.casillaOffsetH;
 
             float px = posicionesIniciales [c].x;
             float deltaPretendido = deltaObjetivoX;
@@ -249,7 +244,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if ((5 - c) == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [(5 - c)];
                 }
             }
 
@@ -271,8 +265,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             imanCambiaraTablero = true;
             ActualizarTableroConFuturoDejandoPiezasBien (movimientosDeMasAlValidarMovimiento);
@@ -281,7 +275,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [futuro.fila, c].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -314,14 +308,13 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [c] <= 0) {
                 continue;
             }
             // Vertical cells are 1.0806515 units apart; going down lowers y, so the cap is
             // negative.
-            float distanciaParaCasillaVecina = libertadesMovimiento [c] * -1.0806515f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [c] * -GeneradorTablero.casillaOffsetV;
 
             float py = posicionesIniciales [c].y;
             float deltaPretendido = deltaObjetivoY;
@@ -334,7 +327,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if (c == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [c];
                 }
             }
 
@@ -358,8 +350,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
 
             imanCambiaraTablero = true;
@@ -369,7 +361,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [c, futuro.columna].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -398,13 +390,12 @@ public partial class GameScene : MonoBehaviour {
         }
 
         bool huboAlgunRebote = false; // pa resetear futuros o no
-        int maxRebote = 0;
         for (int c = 0; c < 6; c++) {
             if (libertadesMovimiento [(5 - c)] <= 0) {
                 continue;
             }
             // Going up, slot c matches logical slot 5 - c, as in the leftward case.
-            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * 1.0806515f;
+            float distanciaParaCasillaVecina = libertadesMovimiento [(5 - c)] * GeneradorTablero.casillaOffsetV;
 
             float py = posicionesIniciales [c].y;
             float deltaPretendido = deltaObjetivoY;
@@ -425,7 +416,6 @@ public partial class GameScene : MonoBehaviour {
 
                 if ((5 - c) == posicionClaveLibertadesMovimiento) {
                     huboAlgunRebote = true;
-                    maxRebote = libertadesMovimiento [(5 - c)];
                 }
             }
 
@@ -448,8 +438,8 @@ public partial class GameScene : MonoBehaviour {
 
         if (huboAlgunRebote) {
             int movimientosDeMasAlValidarMovimiento = futurosHastaSumaOFin.Count;
-            FuturoCasillas counFut = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
-            futuroIman = counFut;
+            FuturoCasillas futuroFinal = futurosHastaSumaOFin [movimientosDeMasAlValidarMovimiento - 1];
+            futuroIman = futuroFinal;
 
             imanCambiaraTablero = true;
             ActualizarTableroConFuturoDejandoPiezasBien (movimientosDeMasAlValidarMovimiento);
@@ -458,7 +448,7 @@ public partial class GameScene : MonoBehaviour {
                 fichas [c, futuro.columna].MiEstadoFicha = Ficha.EstadoFicha.EstadoFichaEnMovimiento;
             }
 
-            GuardarFuturicoActual (counFut);
+            GuardarFuturicoActual (futuroFinal);
 
             imanCambiaraTablero = false;
             heActualizadoTableroConFuturoDejandoPiezasBien = false;
@@ -511,7 +501,7 @@ public partial class GameScene : MonoBehaviour {
 
             // The progress through one cell is kept in 0..1; for example a delta of 0.431 gives
             // 0.5, and a leftward drag gives 0.
-            float rDeltaPretendido = deltaObjetivoX / 0.86205f;
+            float rDeltaPretendido = deltaObjetivoX / GeneradorTablero.casillaOffsetH;
             rDeltaPretendido = Mathf.Max (rDeltaPretendido, 0);
             rDeltaPretendido = Mathf.Min (rDeltaPretendido, 1);
             if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.comer) {
@@ -551,7 +541,7 @@ public partial class GameScene : MonoBehaviour {
                 if (fusionActivada) {
                     // The scale runs from 1 at progress 0.4 toward 0.7 times the piece's own
                     // squash factor; only x is scaled, so the piece flattens along the row.
-                    float escalado = Mathf.Lerp (1, 0.7f * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
+                    float escalado = Mathf.Lerp (1, factorEscalaChafarX * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
                     ficha.transform.localScale = new Vector3 (escalado, 1, 1);
                 }
             }
@@ -559,7 +549,7 @@ public partial class GameScene : MonoBehaviour {
             // Only pieces that really change cell get a full cell of bounce; squashed or merged
             // pieces go back to their start.
             if ((futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.comer)) {
-                delatRebote = 0.86205f;
+                delatRebote = GeneradorTablero.casillaOffsetH;
             }
 
             float desplazamiento = px2 - px;
@@ -575,7 +565,7 @@ public partial class GameScene : MonoBehaviour {
 
             // Once the drag goes past a whole cell and the move changes something, the movement
             // ends and the loop stops.
-            if (deltaObjetivoX > 0.86205f && futuroActual.algunCambio) {
+            if (deltaObjetivoX > GeneradorTablero.casillaOffsetH && futuroActual.algunCambio) {
                 estadoPartidaActual = EstadoPartida.EstadoPartidaFinMovimiento;
                 break;
             }
@@ -601,12 +591,12 @@ public partial class GameScene : MonoBehaviour {
                     var tipoPieza = futuroActual.tiposMovimiento [c - 1];
                     esperarAplastamientoPorQueEstoyComiendoAlVacio = tipoPieza == FuturoCasillas.TipoMovimiento.comer;  
                 }
-                bool tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
-                bool elaplaste = rDeltaPretendido < 0.4f;
+                bool enTramoMedio = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
+                bool enPrimerTramo = rDeltaPretendido < 0.4f;
                 bool noHaAcabadoElAplaste = rDeltaPretendido > 0.4f;
 
 
-                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || elaplaste) {
+                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || enPrimerTramo) {
 
                     // contador counts this piece and every moving piece after it up to the first
                     // still one; each adds 0.13 of squash, so three pieces allow 0.39.
@@ -633,11 +623,11 @@ public partial class GameScene : MonoBehaviour {
                     } else {
                         fichas [futuro.fila, c].PonerSpriteBasicoSegunFicha ();
                     }
-                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY) {
+                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && enTramoMedio) {
                     // At progress 0.4 the term is 0 and at 0.6 it is -0.4, so the piece moves from
                     // +0.13 back to -0.27 while the eater goes into its spot.
-                    float rDeltaConTemazodeShakeEnRebote_menoscampana = (rDeltaPretendido * 1.9999999f - 0.79999995f) * -1f;
-                    px2 = posicionesIniciales [c].x + 0.13f + rDeltaConTemazodeShakeEnRebote_menoscampana;
+                    float desplazamientoEnTramoMedio = (rDeltaPretendido * 1.9999999f - 0.79999995f) * -1f;
+                    px2 = posicionesIniciales [c].x + 0.13f + desplazamientoEnTramoMedio;
                 } else {
                     px2 = fichas [futuro.fila, c].transform.position.x;
                 }
@@ -657,9 +647,9 @@ public partial class GameScene : MonoBehaviour {
                         }
                         float chafesSumadosAParteDeMi = 0.9f;
                         float mimultiplicador = fichas [futuro.fila, c].MiMultiplicadorEscalaChafar ();
-                        float algo = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
-                        float delt = algo + 2 * repetidores * algo;
-                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, delt, rDeltaPretendido - 0.4f);
+                        float pasoFusion = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
+                        float deltaFusion = pasoFusion + 2 * repetidores * pasoFusion;
+                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, deltaFusion, rDeltaPretendido - 0.4f);
                         px2 += deltaEscaladoFusionHacia0;
                     }
                 }
@@ -671,8 +661,8 @@ public partial class GameScene : MonoBehaviour {
             }
             // While small merges, of value below 3, are going on, plain moving pieces only slide
             // half a cell over the whole drag.
-            bool hayFusionesDeMenosDeTresAlanodemadre = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
-            if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTresAlanodemadre) {
+            bool hayFusionesDeMenosDeTres = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
+            if (futuroActual.tiposMovimiento [c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTres) {
                 float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, 0.431025f, rDeltaPretendido);
                 px2 = px + deltaEscaladoFusionHacia0;
             }
@@ -701,7 +691,7 @@ public partial class GameScene : MonoBehaviour {
             float px2 = px + deltaPretendido;
 
             // Going left the delta is negated, so progress stays in 0..1 as it does going right.
-            float rDeltaPretendido = -deltaObjetivoX / 0.86205f;
+            float rDeltaPretendido = -deltaObjetivoX / GeneradorTablero.casillaOffsetH;
             rDeltaPretendido = Mathf.Max (rDeltaPretendido, 0);
             rDeltaPretendido = Mathf.Min (rDeltaPretendido, 1);
 
@@ -737,14 +727,14 @@ public partial class GameScene : MonoBehaviour {
                 bool fusionActivada = rDeltaPretendido > 0.4f;
 
                 if (fusionActivada) {
-                    float escalado = Mathf.Lerp (1, 0.7f * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
+                    float escalado = Mathf.Lerp (1, factorEscalaChafarX * ficha.MiMultiplicadorEscalaChafar (), rDeltaPretendido - 0.4f);
                     ficha.transform.localScale = new Vector3 (escalado, 1, 1);
                 }
             }
 
             float delatRebote = 0;
             if ((futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal || futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.comer)) {
-                delatRebote = -0.86205f;
+                delatRebote = -GeneradorTablero.casillaOffsetH;
             }
 
             float desplazamiento = px2 - px;
@@ -769,7 +759,7 @@ public partial class GameScene : MonoBehaviour {
 
                 break;
             }
-            if (deltaObjetivoX < -0.86205f && futuroActual.algunCambio) {
+            if (deltaObjetivoX < -GeneradorTablero.casillaOffsetH && futuroActual.algunCambio) {
                 estadoPartidaActual = EstadoPartida.EstadoPartidaFinMovimiento;
                 break;
             }
@@ -783,12 +773,12 @@ public partial class GameScene : MonoBehaviour {
                     var tipoPieza = futuroActual.tiposMovimiento [4 - c];
                     esperarAplastamientoPorQueEstoyComiendoAlVacio = tipoPieza == FuturoCasillas.TipoMovimiento.comer;  
                 }
-                bool tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
-                bool elaplaste = rDeltaPretendido < 0.4f;
+                bool enTramoMedio = rDeltaPretendido > 0.4f && rDeltaPretendido < 0.6f;
+                bool enPrimerTramo = rDeltaPretendido < 0.4f;
                 bool noHaAcabadoElAplaste = rDeltaPretendido > 0.4f;
 
 
-                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || elaplaste) {
+                if (!esperarAplastamientoPorQueEstoyComiendoAlVacio || enPrimerTramo) {
 
 
                     int contador = 1;
@@ -816,9 +806,9 @@ public partial class GameScene : MonoBehaviour {
                     } else {
                         fichas [futuro.fila, c].PonerSpriteBasicoSegunFicha ();
                     }
-                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && tenemosUnSegundoDeRbtTranscurridoMenosPorCasillaScaledeChafarY) {
-                    float rDeltaConTemazodeShakeEnRebote_menoscampana = rDeltaPretendido * 1.9999999f - 0.79999995f;
-                    px2 = posicionesIniciales [c].x - 0.13f + rDeltaConTemazodeShakeEnRebote_menoscampana;
+                } else if (esperarAplastamientoPorQueEstoyComiendoAlVacio && enTramoMedio) {
+                    float desplazamientoEnTramoMedio = rDeltaPretendido * 1.9999999f - 0.79999995f;
+                    px2 = posicionesIniciales [c].x - 0.13f + desplazamientoEnTramoMedio;
                 } else {
                     px2 = fichas [futuro.fila, c].transform.position.x;
                 }
@@ -837,9 +827,9 @@ public partial class GameScene : MonoBehaviour {
                         }
                         float chafesSumadosAParteDeMi = 0.9f;
                         float mimultiplicador = fichas [futuro.fila, c].MiMultiplicadorEscalaChafar ();
-                        float algo = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
-                        float delt = algo + 2 * repetidores * algo;
-                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -delt, rDeltaPretendido - 0.4f);
+                        float pasoFusion = deltaCompensarEscaladoChafarEnPuntoFusionH / mimultiplicador * chafesSumadosAParteDeMi;
+                        float deltaFusion = pasoFusion + 2 * repetidores * pasoFusion;
+                        float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -deltaFusion, rDeltaPretendido - 0.4f);
                         px2 += deltaEscaladoFusionHacia0;
                     }
                 }
@@ -849,8 +839,8 @@ public partial class GameScene : MonoBehaviour {
             foreach (var fusion in futuro.fusiones) {
                 valorFusionMaximo = Mathf.Max (fusion.valorFusion, valorFusionMaximo);
             }
-            bool hayFusionesDeMenosDeTresAlanodemadre = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
-            if (futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTresAlanodemadre) {
+            bool hayFusionesDeMenosDeTres = futuro.fusiones.Count > 0 && valorFusionMaximo < 3;
+            if (futuroActual.tiposMovimiento [5 - c] == FuturoCasillas.TipoMovimiento.normal && hayFusionesDeMenosDeTres) {
                 float deltaEscaladoFusionHacia0 = Mathf.Lerp (0f, -0.431025f, rDeltaPretendido);
                 px2 = px + deltaEscaladoFusionHacia0;
             }
